@@ -61,7 +61,7 @@ public class ActionTrap : UsableObjectBehaviour
 		}
 
 		// Otherwise the player is hurt when within 2 units of the trap.
-		if (Vector3.Distance(transform.position, inst.player.transform.position) < 2)
+		if (Vector3.Distance(transform.position, GameBehaviour.inst.player.transform.position) < 2)
 		{
 			CharacterManager.Current.TakeDamage(Damage, DamageTypeEnum.Chaos,transform.position);
 		}

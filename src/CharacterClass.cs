@@ -68,7 +68,7 @@ public class CharacterClass {
         foreach(var i in Inventory.items.ToArray()) {
             if (i.Item != null && i.Item is ItemSupplies) {
                 var supple = (ItemSupplies)i.Item;
-                if (supple.ItemType == SuppliesEnum.Key) {
+                if (supple.ItemType == SuppliesTypeEnum.Key) {
                     Inventory.DestroyItem(supple, true);
                 }
             }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DalriVex.IO;
 using DalriVex.Center;
 using System;
 

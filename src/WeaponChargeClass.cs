@@ -1,8 +1,6 @@
 using UnityEngine;
-using I2.Loc;
 using System.Collections.Generic;
 using System;
-using P31RestKit;
 
 /// <summary>
 /// Tracks one touch from press to release. It classifies the touch as tap, swipe or charge, and
@@ -283,7 +281,7 @@ public class WeaponChargeClass
 			// Containers open after every tap or swipe melee that gets this far, even when no mob
 			// is hit.
 			foreach (var c in hittedContainers) {
-				c.UseItem();
+				c.UseItem(true);
 			}
 		} else if (weapon.Stat == StatsEnum.Int) {
 			if (Status == WeaponChargeStatusEnum.Tap) {

@@ -177,7 +177,7 @@ public class WorldLoader : GameBehaviour
         }
 
         var usableobjectsStatuses = new Dictionary<string, ObjectActionEnum>();
-        foreach (LinkedObject uobj in world.GetComponentsInChildren<LinkedObject>())
+        foreach (UsableObjectBehaviour uobj in world.GetComponentsInChildren<UsableObjectBehaviour>())
         {
             usableobjectsStatuses.Add(uobj.gameObject.name, uobj.Status);
         }
@@ -260,7 +260,7 @@ public class WorldLoader : GameBehaviour
         }
 
         var usableobjectsStatuses = new Dictionary<string, ObjectActionEnum>();
-        foreach (LinkedObject uobj in world.GetComponentsInChildren<LinkedObject>())
+        foreach (UsableObjectBehaviour uobj in world.GetComponentsInChildren<UsableObjectBehaviour>())
         {
             usableobjectsStatuses.Add(uobj.gameObject.name, uobj.Status);
         }
@@ -358,7 +358,7 @@ public class WorldLoader : GameBehaviour
 
         }
 
-        foreach (LinkedObject uobj in world.GetComponentsInChildren<LinkedObject>())
+        foreach (UsableObjectBehaviour uobj in world.GetComponentsInChildren<UsableObjectBehaviour>())
         {
             if (usableobjectsStatuses.ContainsKey(uobj.gameObject.name))
                 uobj.Status = usableobjectsStatuses[uobj.gameObject.name];
@@ -445,7 +445,7 @@ public class WorldLoader : GameBehaviour
 
         }
 
-        foreach (LinkedObject uobj in world.GetComponentsInChildren<LinkedObject>())
+        foreach (UsableObjectBehaviour uobj in world.GetComponentsInChildren<UsableObjectBehaviour>())
         {
             if (usableobjectsStatuses.ContainsKey(uobj.gameObject.name))
                 uobj.Status = usableobjectsStatuses[uobj.gameObject.name];

@@ -1,0 +1,4 @@
+public class Bundle
+{
+    public const string version = "1.0";
+}

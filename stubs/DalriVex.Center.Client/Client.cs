@@ -1,0 +1,105 @@
+// Stand-in for the promotion server's client (DalriVex.Center.Client): there is no server. Every
+// call succeeds at once, calling back synchronously. There are no offers or rewards unless a test
+// gives them with AddOffer / AddReward; the next Start or Check delivers them, each once.
+using System;
+using System.Collections.Generic;
+using DalriVex.Center.Client.Response;
+
+namespace DalriVex.Center.Client
+{
+    public enum Platform
+    {
+        Android
+    }
+
+    public class Client
+    {
+        static List<Response.Offer> pendingOffers = new List<Response.Offer>();
+        static List<Reward> pendingRewards = new List<Reward>();
+
+        List<Response.Offer> offers = new List<Response.Offer>();
+        List<Reward> rewards = new List<Reward>();
+        bool test;
+        bool startSent;
+
+        public Client(string appKey, string userId, Platform platform, bool test)
+        {
+            this.test = test;
+        }
+
+        public static void AddOffer(Response.Offer offer)
+        {
+            pendingOffers.Add(offer);
+        }
+
+        public static void AddReward(Reward reward)
+        {
+            pendingRewards.Add(reward);
+        }
+
+        public bool Test
+        {
+            get { return test; }
+        }
+
+        public bool StartSent
+        {
+            get { return startSent; }
+        }
+
+        // The offers not yet answered with Offer(...).
+        public IEnumerable<Response.Offer> Offers
+        {
+            get { return offers; }
+        }
+
+        // The rewards of the last Start or Check.
+        public IEnumerable<Reward> Rewards
+        {
+            get { return rewards; }
+        }
+
+        public int MyRewardAmount
+        {
+            get { return 0; }
+        }
+
+        public string MyRewardUrl
+        {
+            get { return string.Empty; }
+        }
+
+        public void Start(Action<int, string> callback)
+        {
+            startSent = true;
+            Receive();
+            callback(0, string.Empty);
+        }
+
+        public void Check(Action<int, string> callback)
+        {
+            Receive();
+            callback(0, string.Empty);
+        }
+
+        public void Offer(long id, bool clicked, Action<int, string> callback)
+        {
+            Console.WriteLine(string.Format("Client.Offer {0} clicked:{1}", id, clicked));
+            offers.RemoveAll(o => o.id == id);
+            callback(0, string.Empty);
+        }
+
+        public void Payment(string group, string productId, float price, string currencyCode, string zone)
+        {
+            Console.WriteLine(string.Format("Client.Payment {0} {1} {2} {3} {4}", group, productId, price, currencyCode, zone));
+        }
+
+        void Receive()
+        {
+            offers.AddRange(pendingOffers);
+            pendingOffers.Clear();
+            rewards = new List<Reward>(pendingRewards);
+            pendingRewards.Clear();
+        }
+    }
+}
