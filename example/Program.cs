@@ -9,6 +9,8 @@ public static class Program
     public static void Main(string[] args)
     {
         Host.Setup(args.Length > 0 ? args[0] : Path.Combine(Directory.GetCurrentDirectory(), "save"));
+        // As Unity's player does at startup: a new install gets its own options seed.
+        UnityEngine.Random.seed = Environment.TickCount;
         Player.LoadScene("mainMenu");
         Player.Run(Console.In);
     }

@@ -22,6 +22,9 @@ public sealed class GameRun : IDisposable
         new[] { "PluginManagerClass", "inst" },
         new[] { "DalriVex.Center.SGPromo", "OnRewardReceived" },
         new[] { "GameInfo", "Current" },
+        new[] { "ShopGUI", "isOpened" },
+        new[] { "ShopGUI", "freeKey" },
+        new[] { "MessageWindow", "isShow" },
     };
 
     public readonly string DataPath;

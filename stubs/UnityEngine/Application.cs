@@ -128,10 +128,23 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random(0);
+        static int seedValue;
 
         internal static void Reset()
         {
-            rng = new System.Random(0);
+            seed = 0;
+        }
+
+        // Unity seeds it from the clock at startup; here a start begins at 0, so tests repeat, and the
+        // console host seeds it from the clock as Unity's player does.
+        public static int seed
+        {
+            get { return seedValue; }
+            set
+            {
+                seedValue = value;
+                rng = new System.Random(value);
+            }
         }
 
         public static float value { get { return (float)rng.NextDouble(); } }
