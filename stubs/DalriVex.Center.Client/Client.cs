@@ -1,6 +1,7 @@
 // Stand-in for the promotion server's client (DalriVex.Center.Client): there is no server. Every
 // call succeeds at once, calling back synchronously. There are no offers or rewards unless a test
 // gives them with AddOffer / AddReward; the next Start or Check delivers them, each once.
+// Test hook: FailNextStart makes the next Start not sent, calling back with the error given.
 using System;
 using System.Collections.Generic;
 using DalriVex.Center.Client.Response;
@@ -16,6 +17,7 @@ namespace DalriVex.Center.Client
     {
         static List<Response.Offer> pendingOffers = new List<Response.Offer>();
         static List<Reward> pendingRewards = new List<Reward>();
+        static string startError;
 
         List<Response.Offer> offers = new List<Response.Offer>();
         List<Reward> rewards = new List<Reward>();
@@ -35,6 +37,11 @@ namespace DalriVex.Center.Client
         public static void AddReward(Reward reward)
         {
             pendingRewards.Add(reward);
+        }
+
+        public static void FailNextStart(string error)
+        {
+            startError = error;
         }
 
         public bool Test
@@ -71,6 +78,13 @@ namespace DalriVex.Center.Client
 
         public void Start(Action<int, string> callback)
         {
+            if (startError != null)
+            {
+                string error = startError;
+                startError = null;
+                callback(1, error);
+                return;
+            }
             startSent = true;
             Receive();
             callback(0, string.Empty);

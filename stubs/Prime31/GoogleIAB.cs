@@ -1,6 +1,7 @@
 // Stand-in for Prime31's Google Play billing plug-in (GoogleIAB, GoogleIABManager): billing is
 // supported, but nobody pays: a purchase fails, unless a test has called SetNextPurchasePaid, which
 // makes the next purchase (only that one) succeed with the receipt and signature given.
+// Test hook: SetNextPurchaseError makes the next purchase fail with the store's error given.
 using System;
 
 namespace Prime31
@@ -9,11 +10,17 @@ namespace Prime31
     {
         static string paidReceipt;
         static string paidSignature;
+        static string nextError;
 
         public static void SetNextPurchasePaid(string originalJson, string signature)
         {
             paidReceipt = originalJson;
             paidSignature = signature;
+        }
+
+        public static void SetNextPurchaseError(string error)
+        {
+            nextError = error;
         }
 
         internal static void init(string publicKey)
@@ -24,6 +31,14 @@ namespace Prime31
 
         internal static void purchaseProduct(string sku, Action<bool, string, string> completionHandler)
         {
+            if (nextError != null)
+            {
+                string error = nextError;
+                nextError = null;
+                Console.WriteLine(string.Format("GoogleIAB.purchaseProduct {0}: {1}", sku, error));
+                completionHandler(false, error, null);
+                return;
+            }
             if (paidReceipt == null)
             {
                 Console.WriteLine(string.Format("GoogleIAB.purchaseProduct {0}: not paid", sku));

@@ -1,5 +1,6 @@
 // Stand-in for Unity Ads (UnityEngine.Advertisements): a video is always ready, and showing one
 // reports at once that it was watched to the end.
+// Test hook: SetNextResult makes the next video shown report the result given instead.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -25,6 +26,12 @@ namespace UnityEngine.Advertisements
     public static class Advertisement
     {
         static bool showing;
+        static ShowResult nextResult = ShowResult.Finished;
+
+        public static void SetNextResult(ShowResult result)
+        {
+            nextResult = result;
+        }
 
         public static bool isSupported
         {
@@ -48,13 +55,15 @@ namespace UnityEngine.Advertisements
 
         public static void Show(string zoneId, ShowOptions options)
         {
-            Console.WriteLine(string.Format("Advertisement.Show {0}: Finished", zoneId));
+            ShowResult result = nextResult;
+            nextResult = ShowResult.Finished;
+            Console.WriteLine(string.Format("Advertisement.Show {0}: {1}", zoneId, result));
             showing = true;
             try
             {
                 if (options != null && options.resultCallback != null)
                 {
-                    options.resultCallback(ShowResult.Finished);
+                    options.resultCallback(result);
                 }
             }
             finally
