@@ -292,6 +292,7 @@ public class GameGUI : MonoBehaviour {
                     if (slot != null) {
                         slot.Item = touchSlot.Item;
                         touchSlot.Item = null;
+                        player.CalcAll();
                         SoundManager.Instance.Play("dress_down", Camera.main.transform.position, 1f);
                     }
                 } else if (touchSlot.Item is ItemPotions && help != HelpOptionsEnum.PotionEquip) {
@@ -333,7 +334,7 @@ public class GameGUI : MonoBehaviour {
                     // touchSlot to be cleared by that path.
                     if (touchSlot != null && touchSlot.Item != null && touchSlot.Item.IsWeapon && player.Inventory.IsSlotInEquip(inv)) {
                         if (inv.SlotType == 0 || inv.SlotType == 1) {
-                            player.Inventory.TryEquipItem(touchSlot);
+                            player.TryEquipItem(touchSlot);
                             touchSlot = null;
                             return;
                         }

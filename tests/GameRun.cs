@@ -25,6 +25,7 @@ public sealed class GameRun : IDisposable
         new[] { "ShopGUI", "isOpened" },
         new[] { "ShopGUI", "freeKey" },
         new[] { "MessageWindow", "isShow" },
+        new[] { "CharacterManager", "CurrentCharacterId" },
     };
 
     public readonly string DataPath;

@@ -88,6 +88,8 @@ namespace UnityEngine
             Application.loadedLevelName = name;
             Time.LevelLoaded();
             build();
+            // As in Unity, what the scene's Awakes destroyed is gone before its first Start.
+            ProcessDestroys();
         }
 
         internal static void Register(GameObject go)

@@ -32,6 +32,7 @@ namespace UnityEngine.IMGUI
         static List<List<GUILayoutUtility.Record>> s_Records = new List<List<GUILayoutUtility.Record>>();
         static List<Clip> s_Clips = new List<Clip>();
         static bool s_TapPending;
+        static bool s_TapHeld;
         static Vector2 s_Tap;
         static string s_PendingText;
         static int s_PendingField = -1;
@@ -51,7 +52,9 @@ namespace UnityEngine.IMGUI
                 Pass(onGUIs, EventType.Layout);
             }
             s_Drawing = new List<Drawn>();
+            s_TapHeld = hasTap;
             Pass(onGUIs, EventType.Repaint);
+            s_TapHeld = false;
             s_LastFrame = s_Drawing;
             s_PendingText = null;
             s_PendingField = -1;
@@ -175,6 +178,11 @@ namespace UnityEngine.IMGUI
                 d.rect = screen;
                 d.enabled = GUI.enabled;
                 s_Drawing.Add(d);
+                // As in Unity, a repeat button answers true while it repaints held down.
+                if (kind == "RepeatButton" && s_TapHeld && GUI.enabled && screen.Contains(s_Tap))
+                {
+                    return true;
+                }
             }
             if (clickable && s_TapPending && GUI.enabled && s_Tap.x >= screen.x && s_Tap.x < screen.xMax && s_Tap.y >= screen.y && s_Tap.y < screen.yMax)
             {
