@@ -24,6 +24,7 @@ public static class Host
         Player.RegisterScene("mainMenu", BuildMainMenu);
         Player.RegisterScene("game", BuildGame);
         RegisterSoundHolder();
+        RegisterItemSprite();
         Levels.Register();
     }
 
@@ -80,5 +81,16 @@ public static class Host
         holder.Click = new AudioClip();
         holder.FootSteps = new AudioClip[] { new AudioClip(), new AudioClip() };
         Resources.Register("SoundHolderPrefab", prefab);
+    }
+
+    // The loot sprite: its collider, on the layer the tap's ray looks at, lets a tap pick it up.
+    static void RegisterItemSprite()
+    {
+        var prefab = new GameObject("item_sprite");
+        prefab.SetActive(false);
+        prefab.AddComponent<Renderer>();
+        prefab.AddComponent<BoxCollider>().size = Vector3.one * 2;
+        prefab.layer = 8;
+        Resources.Register("item_sprite", prefab);
     }
 }

@@ -48,9 +48,8 @@ public class Container : InteractiveObject
                 }
             }
 
-            // This also runs when an unused item was already taken, so one key from each source
-            // can be used up.
-            if (CharacterManager.Current.Inventory.IsHaveItem(this.UseItemOnUse))
+            // The inventory is looked at only when the stash had no key, so one key is used up.
+            if (!isEnough && CharacterManager.Current.Inventory.IsHaveItem(this.UseItemOnUse))
             {
                 CharacterManager.Current.Inventory.DestroyItem(this.UseItemOnUse);
                 isEnough = true;

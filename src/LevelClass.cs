@@ -54,8 +54,11 @@ public abstract class LevelClass : MonoBehaviour
 				messagePos = desiredPos;
 			}
 
-			// Tapping the message closes it.
-			dm.Close = GUI.Button(messagePos, dm.Message, customWindow);
+			// Tapping the message closes it; the later passes of the frame must not reopen it.
+			if (GUI.Button(messagePos, dm.Message, customWindow))
+			{
+				dm.Close = true;
+			}
 		}
 		GUI.enabled = tmp;
 	}

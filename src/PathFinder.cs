@@ -254,8 +254,8 @@ public class PathFinder : MonoBehaviour
 				
 				
 				
-				// A cell with no ground within 3 units below is first fully closed. The ray pass
-				// below then overwrites those walls.
+				// A cell with no ground within 3 units below is fully closed, and the ray pass
+				// below is skipped for it.
 				if (!Physics.Raycast(cell.WorldPosition, Vector3.down, 3))
 				{
 					foreach (var item in dirs)
@@ -263,6 +263,7 @@ public class PathFinder : MonoBehaviour
 						cell.Walls[(int)item.Key] = WallStatuEnum.Close;
 					}
 					Cells[x * size + y] = cell;
+					continue;
 				}
 				foreach (var item in dirs)
 				{
