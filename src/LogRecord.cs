@@ -9,13 +9,11 @@ public class LogRecord
     public string message;
     public string stack;
     public GA_Error.GAErrorSeverity type;
-    public DateTime time;
 
     public LogRecord(string message, string stack, GA_Error.GAErrorSeverity type, DateTime time)
     {
         this.message = message;
         this.stack = stack;
         this.type = type;
-        this.time = time;
     }
 }

@@ -73,9 +73,7 @@ namespace GameAnalyticsSDK
     {
         public enum GAProgressionStatus
         {
-            GAProgressionStatusStart = 1,
-            GAProgressionStatusComplete = 2,
-            GAProgressionStatusFail = 3
+            GAProgressionStatusComplete = 2
         }
 
         public static void NewEvent(GAProgressionStatus status, string progression01)
@@ -118,7 +116,6 @@ namespace GameAnalyticsSDK
     {
         public enum GAResourceFlowType
         {
-            GAResourceFlowTypeSource = 1,
             GAResourceFlowTypeSink = 2
         }
 

@@ -23,8 +23,6 @@ namespace UnityEngine
         public int layer;
         public float weight = 1f;
 
-        public string name { get { return stateName; } }
-        public AnimationClip clip { get { return clipRef; } }
         public float length { get { return clipRef.length; } }
 
         // Advances the state's own time to the game clock at the speed it had meanwhile.
@@ -122,11 +120,6 @@ namespace UnityEngine
             }
         }
 
-        public bool Play()
-        {
-            return states.Count > 0 && Play(states[0].stateName);
-        }
-
         // Stops the other states of the same layer, as Unity's default PlayMode.StopSameLayer.
         public bool Play(string animation)
         {
@@ -142,7 +135,7 @@ namespace UnityEngine
                     other.playing = false;
                 }
             }
-            Start(s, 1f);
+            Start(s);
             return true;
         }
 
@@ -153,22 +146,18 @@ namespace UnityEngine
 
         public void Blend(string animation, float targetWeight)
         {
+            // The weight only blends poses, and nothing is drawn.
             AnimationState s = this[animation];
             if (s != null && !s.Running)
             {
-                Start(s, targetWeight);
-            }
-            else if (s != null)
-            {
-                s.weight = targetWeight;
+                Start(s);
             }
         }
 
-        static void Start(AnimationState s, float weight)
+        static void Start(AnimationState s)
         {
             s.playing = true;
             s.time = 0f;
-            s.weight = weight;
         }
 
         public void Stop()

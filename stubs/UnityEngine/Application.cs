@@ -77,13 +77,12 @@ namespace UnityEngine
         static bool inFixed;
 
         public static float timeScale = 1f;
-        public static float fixedDeltaTime = (float)Frame;
 
-        public static float deltaTime { get { return inFixed ? fixedDeltaTime : frameDelta; } }
+        public static float deltaTime { get { return inFixed ? (float)Frame : frameDelta; } }
         public static float time { get { return (float)now; } }
         public static float realtimeSinceStartup { get { return (float)real; } }
         public static float timeSinceLevelLoad { get { return (float)(now - levelStart); } }
-        public static int frameCount;
+        internal static int frameCount;
 
         internal static void Reset()
         {
@@ -92,7 +91,6 @@ namespace UnityEngine
             inFixed = false;
             frameCount = 0;
             timeScale = 1f;
-            fixedDeltaTime = (float)Frame;
         }
 
         internal static void Advance()
@@ -105,11 +103,11 @@ namespace UnityEngine
 
         internal static bool TakeFixedStep()
         {
-            if (fixedDeltaTime <= 0 || fixedNow + fixedDeltaTime > now + 1e-6)
+            if (fixedNow + Frame > now + 1e-6)
             {
                 return false;
             }
-            fixedNow += fixedDeltaTime;
+            fixedNow += Frame;
             inFixed = true;
             return true;
         }
@@ -128,7 +126,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random(0);
-        static int seedValue;
 
         internal static void Reset()
         {
@@ -139,12 +136,7 @@ namespace UnityEngine
         // console host seeds it from the clock as Unity's player does.
         public static int seed
         {
-            get { return seedValue; }
-            set
-            {
-                seedValue = value;
-                rng = new System.Random(value);
-            }
+            set { rng = new System.Random(value); }
         }
 
         public static float value { get { return (float)rng.NextDouble(); } }
@@ -188,37 +180,26 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11
     }
 
     public enum ScreenOrientation
     {
-        Unknown = 0,
         Portrait = 1,
         PortraitUpsideDown = 2,
         LandscapeLeft = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5
+        LandscapeRight = 4
     }
 
     public enum NetworkReachability
     {
         NotReachable = 0,
-        ReachableViaCarrierDataNetwork = 1,
         ReachableViaLocalAreaNetwork = 2
     }
 
     public enum SystemLanguage
     {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English,
-        Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian,
-        Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian,
-        Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified,
-        ChineseTraditional, Unknown
+        Chinese, English, French, German, Italian, Korean, Russian, Spanish
     }
 }

@@ -3,9 +3,7 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        internal float lengthValue = 1f;
-
-        public float length { get { return lengthValue; } }
+        public float length { get { return 1f; } }
     }
 
     public class AudioSource : Behaviour
@@ -65,7 +63,6 @@ namespace UnityEngine
     public enum AudioRolloffMode
     {
         Logarithmic = 0,
-        Linear = 1,
-        Custom = 2
+        Linear = 1
     }
 }

@@ -28,11 +28,6 @@ namespace UnityEngine
             }
         }
 
-        public Component GetComponent(Type type)
-        {
-            return go.GetComponent(type);
-        }
-
         public T GetComponent<T>()
         {
             return go.GetComponent<T>();

@@ -18,7 +18,7 @@ namespace UnityEngine
                     if (go.tag == "MainCamera" && go.activeInHierarchy)
                     {
                         Camera c = go.GetComponent<Camera>();
-                        if (c != null && c.enabledFlag)
+                        if (c != null)
                         {
                             return c;
                         }
@@ -88,8 +88,6 @@ namespace UnityEngine
     {
         Material[] materials = new Material[] { new Material() };
         bool ownMaterial;
-
-        public bool enabled = true;
 
         public Material sharedMaterial
         {
@@ -169,18 +167,14 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center;
         public Vector3 size = Vector3.one;
 
-        internal override Bounds LocalShape { get { return new Bounds(center, size); } }
+        internal override Bounds LocalShape { get { return new Bounds(Vector3.zero, size); } }
     }
 
+    // A unit sphere: the box around it is the collider's default shape.
     public class SphereCollider : Collider
     {
-        public Vector3 center;
-        public float radius = 0.5f;
-
-        internal override Bounds LocalShape { get { return new Bounds(center, Vector3.one * radius * 2f); } }
     }
 
     public class Rigidbody : Component

@@ -39,7 +39,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return tr; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return activeFlag; } }
 
         public bool activeInHierarchy
@@ -102,10 +101,7 @@ namespace UnityEngine
                 MonoBehaviour mb = c as MonoBehaviour;
                 if (mb != null && mb.awoken)
                 {
-                    if (mb.enabledFlag)
-                    {
-                        mb.Call("OnDisable");
-                    }
+                    mb.Call("OnDisable");
                     mb.StopAllCoroutines();
                 }
             }
@@ -231,21 +227,16 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
-            bool received = false;
             if (activeInHierarchy)
             {
                 foreach (Component c in components.ToArray())
                 {
                     MonoBehaviour mb = c as MonoBehaviour;
-                    if (mb != null && !mb.destroyed && mb.CallWith(methodName, value))
+                    if (mb != null && !mb.destroyed)
                     {
-                        received = true;
+                        mb.CallWith(methodName, value);
                     }
                 }
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError(string.Format("SendMessage {0} has no receiver!", methodName));
             }
         }
 

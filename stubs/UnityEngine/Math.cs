@@ -10,7 +10,6 @@ namespace UnityEngine
         public const float Rad2Deg = 180f / PI;
 
         public static float Abs(float f) { return Math.Abs(f); }
-        public static int Abs(int i) { return Math.Abs(i); }
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static int Min(int a, int b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
@@ -22,11 +21,6 @@ namespace UnityEngine
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 
         public static float Clamp(float value, float min, float max)
-        {
-            return value < min ? min : (value > max ? max : value);
-        }
-
-        public static int Clamp(int value, int min, int max)
         {
             return value < min ? min : (value > max ? max : value);
         }
@@ -65,11 +59,6 @@ namespace UnityEngine
         public bool Contains(Vector2 p)
         {
             return p.x >= x && p.x < xMax && p.y >= y && p.y < yMax;
-        }
-
-        public bool Contains(Vector3 p)
-        {
-            return Contains(new Vector2(p.x, p.y));
         }
 
         public static bool operator ==(Rect a, Rect b)
@@ -128,11 +117,6 @@ namespace UnityEngine
             this.g = g;
             this.b = b;
             this.a = a;
-        }
-
-        public Color(float r, float g, float b)
-            : this(r, g, b, 1f)
-        {
         }
 
         public static Color white { get { return new Color(1, 1, 1, 1); } }

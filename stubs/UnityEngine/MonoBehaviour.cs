@@ -8,25 +8,6 @@ namespace UnityEngine
 {
     public class Behaviour : Component
     {
-        internal bool enabledFlag = true;
-
-        public bool enabled
-        {
-            get { return enabledFlag; }
-            set
-            {
-                if (enabledFlag == value)
-                {
-                    return;
-                }
-                enabledFlag = value;
-                MonoBehaviour mb = this as MonoBehaviour;
-                if (mb != null && mb.awoken && !mb.destroyed && go.activeInHierarchy)
-                {
-                    mb.Call(value ? "OnEnable" : "OnDisable");
-                }
-            }
-        }
     }
 
     public class MonoBehaviour : Behaviour
@@ -72,26 +53,26 @@ namespace UnityEngine
             return FindMethod(GetType(), name, 0) != null;
         }
 
-        internal bool Call(string name)
+        internal void Call(string name)
         {
             MethodInfo m = FindMethod(GetType(), name, 0);
-            if (m == null)
+            if (m != null)
             {
-                return false;
+                Invoke(m, null);
             }
-            Invoke(m, null);
-            return true;
         }
 
-        internal bool CallWith(string name, object arg)
+        internal void CallWith(string name, object arg)
         {
             MethodInfo m = FindMethod(GetType(), name, 1);
             if (m != null)
             {
                 Invoke(m, new object[] { arg });
-                return true;
             }
-            return Call(name);
+            else
+            {
+                Call(name);
+            }
         }
 
         // An exception in a message is logged and the frame goes on, as in Unity.
@@ -115,7 +96,7 @@ namespace UnityEngine
                 awoken = true;
                 Call("Awake");
             }
-            if (enabledFlag && !destroyed && go.activeInHierarchy)
+            if (!destroyed && go.activeInHierarchy)
             {
                 Call("OnEnable");
             }
@@ -242,15 +223,10 @@ namespace UnityEngine
             {
                 return Time.time >= resumeAt - 1e-4f;
             }
-            AsyncOperation op = current as AsyncOperation;
-            if (op != null)
+            // Loads and downloads are done at once.
+            if (current is AsyncOperation || current is WWW)
             {
-                return op.isDone;
-            }
-            WWW www = current as WWW;
-            if (www != null)
-            {
-                return www.isDone;
+                return true;
             }
             return Time.frameCount > stepFrame;
         }

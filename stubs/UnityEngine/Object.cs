@@ -42,11 +42,6 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        public static implicit operator bool(Object o)
-        {
-            return !IsNull(o);
-        }
-
         public override bool Equals(object other)
         {
             Object o = other as Object;
@@ -179,11 +174,6 @@ namespace UnityEngine
         // references into the copied hierarchy pointed at the copies.
         static void CopyFields(object src, object dst, Dictionary<object, object> map)
         {
-            Behaviour sb = src as Behaviour;
-            if (sb != null)
-            {
-                ((Behaviour)dst).enabledFlag = sb.enabledFlag;
-            }
             for (Type t = src.GetType(); t != null && t != typeof(Object) && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -274,29 +264,19 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : Attribute
     {
-        public readonly float min;
-        public readonly float max;
-
         public RangeAttribute(float min, float max)
         {
-            this.min = min;
-            this.max = max;
         }
     }
 
     public enum SendMessageOptions
     {
-        RequireReceiver = 0,
         DontRequireReceiver = 1
     }
 
     public enum PrimitiveType
     {
         Sphere = 0,
-        Capsule = 1,
-        Cylinder = 2,
-        Cube = 3,
-        Plane = 4,
-        Quad = 5
+        Cube = 3
     }
 }

@@ -180,7 +180,7 @@ namespace UnityEngine
             {
                 if (messages && mb.awoken)
                 {
-                    if (mb.enabledFlag && c.gameObject.activeInHierarchy)
+                    if (c.gameObject.activeInHierarchy)
                     {
                         mb.Call("OnDisable");
                     }
@@ -204,7 +204,7 @@ namespace UnityEngine
 
         static bool IsLive(MonoBehaviour mb)
         {
-            return !mb.destroyed && mb.enabledFlag && mb.gameObject.activeInHierarchy;
+            return !mb.destroyed && mb.gameObject.activeInHierarchy;
         }
 
         static void RunStarts()

@@ -198,9 +198,7 @@ namespace UnityEngine
 
     public enum LightmapsMode
     {
-        NonDirectional = 0,
-        CombinedDirectional = 1,
-        SeparateDirectional = 2
+        NonDirectional = 0
     }
 
     public sealed class LightProbes : Object

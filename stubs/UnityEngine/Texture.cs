@@ -37,16 +37,15 @@ namespace UnityEngine
         }
 
         // Takes the size from a PNG header; other data leaves the texture as it was.
-        internal bool LoadImage(byte[] data)
+        internal void LoadImage(byte[] data)
         {
             if (data == null || data.Length < 24 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G')
             {
-                return false;
+                return;
             }
             w = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
             h = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
             pixels = null;
-            return true;
         }
     }
 }

@@ -30,7 +30,6 @@ namespace UnityEngine
         }
 
         public string error;
-        public bool isDone { get { return true; } }
 
         public void LoadImageIntoTexture(Texture2D tex)
         {

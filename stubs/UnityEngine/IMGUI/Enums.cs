@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public enum EventType
     {
-        MouseDown = 0,
         MouseUp = 1,
         Repaint = 7,
         Layout = 8,
@@ -24,18 +23,13 @@ namespace UnityEngine
     {
         UpperLeft = 0,
         UpperCenter = 1,
-        UpperRight = 2,
         MiddleLeft = 3,
         MiddleCenter = 4,
-        MiddleRight = 5,
-        LowerLeft = 6,
-        LowerCenter = 7,
-        LowerRight = 8
+        MiddleRight = 5
     }
 
     public enum TextClipping
     {
-        Overflow = 0,
-        Clip = 1
+        Overflow = 0
     }
 }

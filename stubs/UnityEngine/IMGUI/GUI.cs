@@ -83,60 +83,15 @@ namespace UnityEngine
             UnityEngine.IMGUI.GUIDriver.Control("Box", position, content, style, null, false, null);
         }
 
-        public static bool Button(Rect position, string text)
-        {
-            return Button(position, new GUIContent(text), skin.button);
-        }
-
         public static bool Button(Rect position, string text, GUIStyle style)
         {
-            return Button(position, new GUIContent(text), style);
-        }
-
-        public static bool Button(Rect position, GUIContent content, GUIStyle style)
-        {
-            return UnityEngine.IMGUI.GUIDriver.Control("Button", position, content, style, null, true, null);
-        }
-
-        public static bool RepeatButton(Rect position, string text, GUIStyle style)
-        {
-            return RepeatButton(position, new GUIContent(text), style);
-        }
-
-        public static bool RepeatButton(Rect position, GUIContent content, GUIStyle style)
-        {
-            return UnityEngine.IMGUI.GUIDriver.Control("RepeatButton", position, content, style, null, true, null);
-        }
-
-        public static bool Toggle(Rect position, bool value, string text)
-        {
-            return Toggle(position, value, new GUIContent(text), skin.toggle);
+            return UnityEngine.IMGUI.GUIDriver.Control("Button", position, new GUIContent(text), style, null, true, null);
         }
 
         public static bool Toggle(Rect position, bool value, string text, GUIStyle style)
         {
-            return Toggle(position, value, new GUIContent(text), style);
-        }
-
-        public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style)
-        {
-            bool hit = UnityEngine.IMGUI.GUIDriver.Control("Toggle", position, content, style, null, true, value ? "on" : "off");
+            bool hit = UnityEngine.IMGUI.GUIDriver.Control("Toggle", position, new GUIContent(text), style, null, true, value ? "on" : "off");
             return hit ? !value : value;
-        }
-
-        public static string TextField(Rect position, string text)
-        {
-            return TextField(position, text, -1, skin.textField);
-        }
-
-        public static string TextField(Rect position, string text, int maxLength)
-        {
-            return TextField(position, text, maxLength, skin.textField);
-        }
-
-        public static string TextField(Rect position, string text, int maxLength, GUIStyle style)
-        {
-            return UnityEngine.IMGUI.GUIDriver.TextField(position, text, maxLength, style);
         }
 
         public static void DrawTexture(Rect position, Texture image)
@@ -150,11 +105,6 @@ namespace UnityEngine
             {
                 UnityEngine.IMGUI.GUIDriver.Control("Texture", position, new GUIContent(), GUIStyle.none, image, false, null);
             }
-        }
-
-        public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords)
-        {
-            DrawTexture(position, image, ScaleMode.StretchToFill);
         }
 
         public static void BeginGroup(Rect position)

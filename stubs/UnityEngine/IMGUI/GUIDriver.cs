@@ -184,7 +184,7 @@ namespace UnityEngine.IMGUI
                     return true;
                 }
             }
-            if (clickable && s_TapPending && GUI.enabled && s_Tap.x >= screen.x && s_Tap.x < screen.xMax && s_Tap.y >= screen.y && s_Tap.y < screen.yMax)
+            if (clickable && s_TapPending && GUI.enabled && screen.Contains(s_Tap))
             {
                 s_TapPending = false;
                 return true;
@@ -197,7 +197,7 @@ namespace UnityEngine.IMGUI
             int field = s_FieldCount++;
             if (field == s_PendingField && s_PendingText != null)
             {
-                text = maxLength >= 0 && s_PendingText.Length > maxLength ? s_PendingText.Substring(0, maxLength) : s_PendingText;
+                text = s_PendingText.Length > maxLength ? s_PendingText.Substring(0, maxLength) : s_PendingText;
             }
             int count = s_Drawing.Count;
             Control("TextField", position, new GUIContent(text), style, null, false, null);

@@ -18,67 +18,33 @@ namespace UnityEngine
             GUI.Label(GUILayoutUtility.ContentRect(content, style, options), content, style);
         }
 
-        public static void Box(string text, params GUILayoutOption[] options)
-        {
-            Box(text, GUI.skin.box, options);
-        }
-
         public static void Box(string text, GUIStyle style, params GUILayoutOption[] options)
         {
             GUIContent content = new GUIContent(text);
             GUI.Box(GUILayoutUtility.ContentRect(content, style, options), content, style);
         }
 
-        public static bool Button(string text, params GUILayoutOption[] options)
-        {
-            return Button(new GUIContent(text), GUI.skin.button, options);
-        }
-
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
         {
-            return Button(new GUIContent(text), style, options);
-        }
-
-        public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options)
-        {
-            return GUI.Button(GUILayoutUtility.ContentRect(content, style, options), content, style);
-        }
-
-        public static bool RepeatButton(string text, params GUILayoutOption[] options)
-        {
-            return RepeatButton(text, GUI.skin.button, options);
+            GUIContent content = new GUIContent(text);
+            return UnityEngine.IMGUI.GUIDriver.Control("Button", GUILayoutUtility.ContentRect(content, style, options), content, style, null, true, null);
         }
 
         public static bool RepeatButton(string text, GUIStyle style, params GUILayoutOption[] options)
         {
             GUIContent content = new GUIContent(text);
-            return GUI.RepeatButton(GUILayoutUtility.ContentRect(content, style, options), content, style);
-        }
-
-        public static bool Toggle(bool value, string text, params GUILayoutOption[] options)
-        {
-            return Toggle(value, text, GUI.skin.toggle, options);
+            return UnityEngine.IMGUI.GUIDriver.Control("RepeatButton", GUILayoutUtility.ContentRect(content, style, options), content, style, null, true, null);
         }
 
         public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options)
         {
-            GUIContent content = new GUIContent(text);
-            return GUI.Toggle(GUILayoutUtility.ContentRect(content, style, options), value, content, style);
-        }
-
-        public static string TextField(string text, params GUILayoutOption[] options)
-        {
-            return TextField(text, -1, GUI.skin.textField, options);
+            return GUI.Toggle(GUILayoutUtility.ContentRect(new GUIContent(text), style, options), value, text, style);
         }
 
         public static string TextField(string text, int maxLength, params GUILayoutOption[] options)
         {
-            return TextField(text, maxLength, GUI.skin.textField, options);
-        }
-
-        public static string TextField(string text, int maxLength, GUIStyle style, params GUILayoutOption[] options)
-        {
-            return GUI.TextField(GUILayoutUtility.ContentRect(new GUIContent(text), style, options), text, maxLength, style);
+            GUIStyle style = GUI.skin.textField;
+            return UnityEngine.IMGUI.GUIDriver.TextField(GUILayoutUtility.ContentRect(new GUIContent(text), style, options), text, maxLength, style);
         }
 
         public static void Space(float pixels)

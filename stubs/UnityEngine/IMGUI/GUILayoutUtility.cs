@@ -140,12 +140,11 @@ namespace UnityEngine
         static Sizing MakeSizing(float width, float height, bool fixedSize, GUIStyle style, GUILayoutOption[] options)
         {
             Sizing s = new Sizing();
-            s.width = style.fixedWidth > 0 ? style.fixedWidth : width;
-            s.height = style.fixedHeight > 0 ? style.fixedHeight : height;
-            s.fixedWidth = fixedSize || style.fixedWidth > 0;
-            s.fixedHeight = fixedSize || style.fixedHeight > 0;
-            s.stretchWidth = !s.fixedWidth && style.stretchWidth;
-            s.stretchHeight = !s.fixedHeight && style.stretchHeight;
+            s.width = width;
+            s.height = height;
+            s.fixedWidth = fixedSize;
+            s.fixedHeight = fixedSize;
+            s.stretchWidth = !fixedSize && style.stretchWidth;
             s.margin = style.margin;
             if (options == null)
             {

@@ -8,7 +8,6 @@ namespace UnityEngine
         GUIStyle m_Label = Make("label", 2, 2, 1, 2, TextAnchor.UpperLeft, true);
         GUIStyle m_Button = Make("button", 6, 6, 3, 3, TextAnchor.MiddleCenter, false);
         GUIStyle m_Box = Make("box", 4, 4, 4, 4, TextAnchor.UpperCenter, true);
-        GUIStyle m_Toggle = Make("toggle", 15, 0, 3, 0, TextAnchor.UpperLeft, false);
         GUIStyle m_TextField = Make("textfield", 3, 3, 3, 3, TextAnchor.UpperLeft, false);
         GUIStyle m_TextArea = Make("textarea", 3, 3, 3, 3, TextAnchor.UpperLeft, true);
         GUIStyle m_Window = Make("window", 8, 8, 18, 8, TextAnchor.UpperCenter, true);
@@ -27,11 +26,6 @@ namespace UnityEngine
         public GUIStyle box
         {
             get { return m_Box; }
-        }
-
-        public GUIStyle toggle
-        {
-            get { return m_Toggle; }
         }
 
         public GUIStyle textField
@@ -57,7 +51,7 @@ namespace UnityEngine
 
         public GUIStyle GetStyle(string styleName)
         {
-            foreach (GUIStyle s in new GUIStyle[] { m_Label, m_Button, m_Box, m_Toggle, m_TextField, m_TextArea, m_Window })
+            foreach (GUIStyle s in new GUIStyle[] { m_Label, m_Button, m_Box, m_TextField, m_TextArea, m_Window })
             {
                 if (string.Equals(s.name, styleName, StringComparison.OrdinalIgnoreCase))
                 {

@@ -44,10 +44,7 @@ namespace UnityEngine
         TextAnchor m_Alignment;
         bool m_WordWrap;
         TextClipping m_Clipping;
-        float m_FixedWidth;
-        float m_FixedHeight;
         bool m_StretchWidth = true;
-        bool m_StretchHeight;
 
         public GUIStyle()
         {
@@ -64,10 +61,7 @@ namespace UnityEngine
             m_Alignment = other.m_Alignment;
             m_WordWrap = other.m_WordWrap;
             m_Clipping = other.m_Clipping;
-            m_FixedWidth = other.m_FixedWidth;
-            m_FixedHeight = other.m_FixedHeight;
             m_StretchWidth = other.m_StretchWidth;
-            m_StretchHeight = other.m_StretchHeight;
         }
 
         public static GUIStyle none
@@ -141,28 +135,10 @@ namespace UnityEngine
             set { m_Clipping = value; }
         }
 
-        public float fixedWidth
-        {
-            get { return m_FixedWidth; }
-            set { m_FixedWidth = value; }
-        }
-
-        public float fixedHeight
-        {
-            get { return m_FixedHeight; }
-            set { m_FixedHeight = value; }
-        }
-
         public bool stretchWidth
         {
             get { return m_StretchWidth; }
             set { m_StretchWidth = value; }
-        }
-
-        public bool stretchHeight
-        {
-            get { return m_StretchHeight; }
-            set { m_StretchHeight = value; }
         }
 
         float CharWidth
@@ -184,22 +160,11 @@ namespace UnityEngine
                 w = Mathf.Max(w, line.Length * CharWidth);
             }
             float h = lines.Length * LineHeight;
-            if (content.image != null)
-            {
-                w += content.image.width;
-                h = Mathf.Max(h, content.image.height);
-            }
-            w = m_FixedWidth > 0 ? m_FixedWidth : w + m_Padding.horizontal;
-            h = m_FixedHeight > 0 ? m_FixedHeight : h + m_Padding.vertical;
-            return new Vector2(w, h);
+            return new Vector2(w + m_Padding.horizontal, h + m_Padding.vertical);
         }
 
         public float CalcHeight(GUIContent content, float width)
         {
-            if (m_FixedHeight > 0)
-            {
-                return m_FixedHeight;
-            }
             if (!m_WordWrap)
             {
                 return CalcSize(content).y;
