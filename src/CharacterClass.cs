@@ -77,6 +77,7 @@ public class CharacterClass {
     
     public void AddStatPoins(int count) {
         StatPoints += count;
+        CharacterManager.SavePlayer(Id);
         GameGUI.inst.AddStatsAnimation(count);
     }
     

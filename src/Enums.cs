@@ -48,16 +48,17 @@ public enum DropQualityEnum
 }
 
 /// <summary>
-/// A new charge starts as Tap; Charging names that same state.
+/// A new charge starts as Tap; Charging names that same state. Release parts the states before a
+/// charge, whose timer restarts every second, from the charged ones.
 /// </summary>
 public enum WeaponChargeStatusEnum
 {
     Tap = 0,
     Charging = Tap,
     Swipe,
+    Release,
     Charge,
-    Ready,
-    Release
+    Ready
 }
 
 /// <summary>

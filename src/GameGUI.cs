@@ -295,6 +295,7 @@ public class GameGUI : MonoBehaviour {
                         player.CalcAll();
                         SoundManager.Instance.Play("dress_down", Camera.main.transform.position, 1f);
                     }
+                    touchSlot = null;
                 } else if (touchSlot.Item is ItemPotions && help != HelpOptionsEnum.PotionEquip) {
                     player.Inventory.UseItem(touchSlot);
                     touchSlot = null;
@@ -511,8 +512,9 @@ public class GameGUI : MonoBehaviour {
             singleTap = false;
         }
         // Escape closes the topmost layer first, in the order shop, map, comparison, inventory,
-        // info. Only when nothing is open does it toggle pause.
-        if (Input.GetKeyDown(KeyCode.Escape) && !IsCinematic && help == HelpOptionsEnum.None) {
+        // info. Only when nothing is open does it toggle pause. The shop and the map set
+        // IsCinematic themselves, so they let it through.
+        if (Input.GetKeyDown(KeyCode.Escape) && (!IsCinematic || ShopGUI.IsShopOpened || IsShowMap) && help == HelpOptionsEnum.None) {
             if (ShopGUI.IsShopOpened) {
                 ShopGUI.Back(false);
             } else if (IsShowMap) {
@@ -632,6 +634,9 @@ public class GameGUI : MonoBehaviour {
             GUILayout.BeginArea(new Rect(0, bannerHeight, Screen.width, Screen.height - bannerHeight), string.Empty, stl);
             #region Draw equip
             if (itemComparsion != null) {
+                // The equip and drop slots hidden under the panel take no touch.
+                dropSlot = new InventorySlot();
+                player.Inventory.equip.ForEach(o => o.Position = new Rect());
                 DrawComparsion(buttonHeight);
             } else {
                 DrawEquip(Screen.height * 0.35f, Screen.width * 0.8f);

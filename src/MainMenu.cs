@@ -26,6 +26,8 @@ public class MainMenu : MonoBehaviour
         // Called only to force Options.Instance into existence before Start reads Options.DataPath
         // and other settings.
         Options.Instance.ToString();
+        // Built here so that its handler adds the gems of promotion rewards from the first start.
+        PluginManagerClass.Instance.ToString();
     }
 
     void OnDestroy()

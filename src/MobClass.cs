@@ -182,6 +182,11 @@ public class MobClass : MonoBehaviour
 	
 	public virtual void DropItems()
 	{
+		// Per-world key counters start at zero, as a chest's Open makes them.
+		if (CharacterManager.Current.Keys[GameInfo.Current.Id] == null)
+		{
+			CharacterManager.Current.Keys[GameInfo.Current.Id] = new System.Collections.Generic.Dictionary<int, int>() { { 6, 0 }, { 7, 0 }, { 8, 0 }, { 9, 0 } };
+		}
 		foreach (int item in FixedItems)
 		{
 			// A fixed item with a key count for this world stops dropping once the world's limit

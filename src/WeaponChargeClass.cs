@@ -114,8 +114,8 @@ public class WeaponChargeClass
 						}
 						SpawnChargeEffect();
 					}
-					// The timer and drag distance reset every second. A charge starts only if the
-					// finger stayed within 1% of screen width during one such second.
+					// Until a charge starts, the timer and drag distance reset every second. A charge
+					// starts only if the finger stayed within 1% of screen width during one such second.
 					updateTimeSumm = 0;
 					swipeDistance = 0;
 				}

@@ -193,6 +193,14 @@ public class LevelTests
             Assert.True(hero.Mana < mana - 20);
             run.Do("wait 1.5");
 
+            // Held on, the charge is Ready 2.5 s after it started and fires by itself with all
+            // the mana.
+            health = mob.Health;
+            run.Do("hold 360 640 3.7");
+            Assert.True(health - mob.Health > 3 * damage);
+            Assert.True(hero.Mana < 5);
+            run.Do("wait 1.5");
+
             hero.Exp = hero.ExpForNextLevel - 1;
             mob.Health = 1;
             Hero.Tap(run);

@@ -45,6 +45,7 @@ public class LevelWindowTests
             Assert.Equal(defence + armour.Parametres[BonuseType.Defence], hero.Bonuses[BonuseType.Defence], 0.01f);
             DoubleTap(run, inventory.equip[3]);
             Assert.Same(armour, inventory.items[0].Item);
+            Assert.DoesNotContain("Can't put it here", run.Screen);
             Assert.Equal(defence, hero.Bonuses[BonuseType.Defence], 0.01f);
 
             run.Do("drag " + At(inventory.items[0]) + " " + At(inventory.items[7]), "wait 1");
@@ -68,6 +69,31 @@ public class LevelWindowTests
             run.Do("touch " + At(inventory.equip[1]), "wait 0.1");
             Assert.Null(inventory.equip[1].Item);
             Assert.InRange(hero.Health, 10 + potion.Value, 11 + potion.Value);
+        }
+    }
+
+    [Fact]
+    public void UnderTheComparisonPanelTheHiddenHandAndDropSlotsTakeNoTouch()
+    {
+        using (var run = Hero.Enter())
+        {
+            Inventory inventory = CharacterManager.Current.Inventory;
+            inventory.PlaceNewItem(Database.GenerateItem(1, StatsEnum.Str, 3, 0f, 0));
+            ItemGear helm = Database.GenerateItem(1, StatsEnum.Str, 2, 0f, 0);
+            inventory.items[3].Item = helm;
+            ItemPotions potion = Database.GetUsableItem(new CustomVector(1, 1), BonuseType.Health);
+            inventory.equip[1].Item = potion;
+            run.Do("click buttonInventory", "wait 0.2", "touch " + At(inventory.items[0]), "wait 1");
+
+            // With the panel open, this bag slot lies where the drop slot was drawn, and the
+            // panel's Back where the hand was.
+            run.Do("touch " + At(inventory.items[3]), "wait 1");
+            Assert.Same(helm, inventory.items[3].Item);
+            Assert.Contains("\"Equip\"", run.Screen);
+            run.Do("click Back", "wait 1");
+            Assert.Same(potion, inventory.equip[1].Item);
+            Assert.DoesNotContain("\"Equip\"", run.Screen);
+            Assert.True(GameGUI.inst.IsShowFullInventory);
         }
     }
 
@@ -110,6 +136,9 @@ public class LevelWindowTests
             run.Do("click mapClose", "wait 0.5");
             Assert.DoesNotContain("hero_map_icon", run.Screen);
             Assert.Contains("buttonMap", run.Screen);
+            run.Do("click buttonMap", "wait 0.5", "key Escape", "wait 0.5");
+            Assert.DoesNotContain("hero_map_icon", run.Screen);
+            Assert.False(GameGUI.inst.Pause);
         }
     }
 
@@ -119,6 +148,9 @@ public class LevelWindowTests
         using (var run = Hero.Enter())
         {
             CharacterClass hero = CharacterManager.Current;
+            // Escape closes the shop.
+            run.Do("click buttonShop", "wait 0.3", "key Escape", "wait 0.3");
+            Assert.False(ShopGUI.IsShopOpened);
             run.Do("click buttonShop", "wait 0.3", "click shopStats", "wait 0.3", "click Stat point", "wait 0.3");
             Assert.Contains("Pile of gems", run.Screen);
             Assert.Equal(8, hero.StatPoints);
@@ -134,6 +166,7 @@ public class LevelWindowTests
             run.Do("click shopStats", "wait 0.3", "click Stat point", "wait 0.3");
             Assert.Equal(9, hero.StatPoints);
             Assert.Equal(3, Options.Instance.Gold);
+            Assert.Equal(9, ((CharacterClass)Options.Deserialize(CharacterManager.GetSaveFileName(0))).StatPoints);
             // A purchase closes the shop.
             run.Do("click Back", "wait 0.3", "click buttonShop", "wait 0.3", "click shopKeys", "wait 0.3", "click Stone key", "wait 0.3");
             Assert.True(hero.Inventory.IsHaveItem(9));

@@ -240,19 +240,19 @@ public class SdkTests
     }
 
     [Fact]
-    public void RewardsOfTheMinutesCheckAddGems()
+    public void RewardsOfTheFirstStartAndOfTheMinutesCheckAddGems()
     {
         using (var run = new GameRun())
         {
+            Client.AddReward(new Reward { rewardAmount = 3 });
             run.Restart();
-            // Opening the shop builds PluginManagerClass, whose handler adds the rewards' gems.
-            run.Do("click Shop", "wait 0.1", "click Back", "wait 0.1");
+            Assert.Contains("User got 1 rewards", run.Output);
+            Assert.Equal(3, Options.Instance.Gold);
             Client.AddReward(new Reward { rewardAmount = 5 });
             run.Do("wait 30");
-            Assert.Equal(0, Options.Instance.Gold);
+            Assert.Equal(3, Options.Instance.Gold);
             run.Do("wait 30");
-            Assert.Contains("User got 1 rewards", run.Output);
-            Assert.Equal(5, Options.Instance.Gold);
+            Assert.Equal(8, Options.Instance.Gold);
         }
     }
 

@@ -182,6 +182,36 @@ public class WorldObjectTests
     }
 
     [Fact]
+    public void MobsWithAKeyDieBeforeAnyChestIsOpenedAndTheKeyDropsOncePerWorld()
+    {
+        var room = new Room();
+        using (room.Run)
+        {
+            // The chest makes the world's one key 9.
+            Chest(room, 6, 9);
+            var mobs = room.Mark(null, "mobs", 0, 0);
+            for (int x = 0; x < 3; x += 2)
+            {
+                var mob = room.At(mobs, "mob" + x, x, 1);
+                Room.Clips(mob, "attack", "gothit", "run", "idle", "die");
+                var mobClass = mob.AddComponent<MobClass>();
+                mobClass.Health = mobClass.MaxHealth = 10;
+                mobClass.Exp = 30;
+                mobClass.FixedItems = new[] { 9 };
+            }
+            room.Play();
+            float exp = room.Hero.Exp;
+            Room.Find<MobClass>("mob0").TakeDamage(10, Vector2.zero);
+            Room.Find<MobClass>("mob2").TakeDamage(10, Vector2.zero);
+            room.Run.Do("wait 3");
+            Assert.Null(Room.Find<MobClass>("mob0"));
+            Assert.Null(Room.Find<MobClass>("mob2"));
+            Assert.Equal(1, Room.Dropped(9));
+            Assert.Equal(exp + 60, room.Hero.Exp);
+        }
+    }
+
+    [Fact]
     public void StarterChestOffersTheFreeKeyAndDropsTheSetForThePortrait()
     {
         var room = new Room();
