@@ -78,6 +78,21 @@ public static class Levels
 
         Child(root, "startPoint", maze.StartPoint.WorldPosition).transform.forward = Vector(first);
         Child(root, "endPoint", maze.EndPoint.WorldPosition);
+        // A thin box on each closed wall, as the door has: a cell builds its walls ahead and to the
+        // right, and those behind and to the left only on the maze's edge.
+        foreach (var cell in maze.Cells)
+        {
+            for (int i = 0; i < 4; i++)
+            {
+                int x = cell.X + (int)dirs[i].x;
+                int y = cell.Y + (int)dirs[i].y;
+                bool inside = x >= 0 && y >= 0 && x < Size && y < Size;
+                if (cell.Walls[i] == WallStatuEnum.Close && (i < 2 || !inside))
+                {
+                    Box(Child(root, "wall", cell.WorldPosition + Vector((Direction)i)), i % 2 == 0 ? new Vector3(2, 1.6f, 0.2f) : new Vector3(0.2f, 1.6f, 2));
+                }
+            }
+        }
 
         var door = Child(root, "door", (way[0].WorldPosition + way[1].WorldPosition) * 0.5f);
         Box(door, first == Direction.Forward || first == Direction.Backward ? new Vector3(2, 1.6f, 0.2f) : new Vector3(0.2f, 1.6f, 2));

@@ -12,8 +12,21 @@ public static class Hero
     {
         var run = new GameRun();
         run.Restart();
-        run.Do("click Play", "wait 1", "click New hero", "wait 1", "type Bob", "click Create", "wait 1", "click Bob", "wait 2");
+        Enter(run);
         return run;
+    }
+
+    public static void Enter(GameRun run)
+    {
+        run.Do("click Play", "wait 1", "click New hero", "wait 1", "type Bob", "click Create", "wait 1", "click Bob", "wait 2");
+    }
+
+    // A touch held for the given seconds on the control drawn last frame with that style.
+    public static void Hold(GameRun run, string style, float seconds)
+    {
+        Rect r;
+        UnityEngine.IMGUI.GUIDriver.FindControl(style, 1, out r);
+        run.Do(string.Format("hold {0} {1} {2}", r.center.x, Screen.height - r.center.y, seconds));
     }
 
     public static PlayerController Player
@@ -115,6 +128,46 @@ public class LevelTests
             Assert.Equal(Levels.Way(1)[0].Y, Hero.Player.CurrentPoint.Y);
             var saved = (CharacterClass)Options.Deserialize(CharacterManager.GetSaveFileName(0));
             Assert.Equal(1, saved.ProgressLevel);
+        }
+    }
+
+    [Fact]
+    public void AHeldArrowTurnsOrStepsAndATapThatAnotherControlTookMovesNothing()
+    {
+        var room = new Room();
+        using (room.Run)
+        {
+            room.Play();
+            Hero.Hold(room.Run, "arrowRight", 0.3f);
+            Assert.Equal(Direction.Right, Hero.Player.currentDirection);
+            Hero.Hold(room.Run, "arrowDown", 1.5f);
+            Assert.Equal(0, Hero.Player.CurrentPoint.X);
+            Assert.Equal(0, Hero.Player.CurrentPoint.Y);
+
+            // The info screen's Back lies over the right arrow.
+            room.Run.Do("wait 0.5", "click buttonCharacter", "wait 0.5", "click Back", "wait 1");
+            Assert.Equal(Direction.Right, Hero.Player.currentDirection);
+        }
+    }
+
+    [Fact]
+    public void AMobBehindAClosedWallDoesNotAttack()
+    {
+        using (var run = new GameRun())
+        {
+            run.Restart();
+            // The mob waits across the start cell's closed forward wall, quick to attack, and the
+            // chest by that wall is taken away.
+            var level = (GameObject)Resources.Load("Levels/level_prefab_0");
+            level.transform.Find("chest").position += Vector3.up * 10;
+            var mob = level.transform.Find("mobs/mob");
+            mob.position = Levels.Way(0)[3].WorldPosition;
+            mob.GetComponent<MobClass>().AttackCooldown = 0.5f;
+            Hero.Enter(run);
+            CharacterClass hero = CharacterManager.Current;
+            float health = hero.Health;
+            run.Do("wait 5");
+            Assert.Equal(health, hero.Health);
         }
     }
 

@@ -28,18 +28,6 @@ public class SdkTests
         return run.Output.Substring(mark);
     }
 
-    // A new hero taken into the first level. The level is loaded as the hero's button does: the
-    // host's click ends its touch a frame after the button fired, in the loaded level, where it
-    // would tap a banner shown there.
-    static void EnterTheGame(GameRun run)
-    {
-        run.Do("click Play", "wait 1", "click New hero", "wait 1", "type Bob", "click Create", "wait 1");
-        GameInfo.SetMission();
-        CharacterManager.CurrentCharacterId = 0;
-        LoadSceneManager.LoadScene("game");
-        run.Do("wait 2");
-    }
-
     [Fact]
     public void CenterStartsItsServicesAndTheClient()
     {
@@ -172,7 +160,7 @@ public class SdkTests
     }
 
     // An offer whose images are local PNG files of the size given; the close area in image pixels.
-    static void GiveOffer(GameRun run, long id, int width, int height, string close)
+    static Offer GiveOffer(GameRun run, long id, int width, int height, string close)
     {
         var png = new byte[24];
         png[1] = (byte)'P';
@@ -194,6 +182,7 @@ public class SdkTests
         offer.bgColor = "10,20,30";
         offer.rewardLabelColor = "255,255,255,128";
         Client.AddOffer(offer);
+        return offer;
     }
 
     [Fact]
@@ -204,7 +193,7 @@ public class SdkTests
             GiveOffer(run, 7, 360, 640, "300,0,60,60");
             run.Restart();
             Assert.Contains("SGPromo got 1 offers", run.Output);
-            EnterTheGame(run);
+            Hero.Enter(run);
             Assert.True(SGPromo.IsShowingBanner);
             // The background and the banner, filling the screen; the game draws nothing meanwhile.
             Assert.Equal("Texture \"\" texture= (0,0,720,1280)\nTexture \"\" texture= (0,0,720,1280)", run.Screen.Trim());
@@ -216,6 +205,20 @@ public class SdkTests
             var results = new List<SGPromo.PromoStatusEnum>();
             SGPromo.ShowPromo(results.Add);
             Assert.Equal(new[] { SGPromo.PromoStatusEnum.Skipped }, results);
+        }
+    }
+
+    [Fact]
+    public void ARewardedOfferShowsThisGamesRewardUnderTheBanner()
+    {
+        using (var run = new GameRun())
+        {
+            GiveOffer(run, 5, 360, 640, "300,0,60,60").rewarded = true;
+            Client.SetMyReward(25, Path.Combine(run.DataPath, "offer5.png"));
+            run.Restart();
+            SGPromo.ShowPromo();
+            run.Do("wait 0.5");
+            Assert.Contains("Label \"INSTALL AND GET 25\"", run.Screen);
         }
     }
 
@@ -372,7 +375,7 @@ public class SdkTests
             run.Do("click Achievements", "wait 0.1");
             Assert.Contains("PlayGameServices.showAchievements", run.Output);
 
-            EnterTheGame(run);
+            Hero.Enter(run);
             var hero = CharacterManager.Current;
             hero.Stats[1] = 69;
             hero.StatPoints = 1;

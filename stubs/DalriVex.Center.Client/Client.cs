@@ -1,6 +1,7 @@
 // Stand-in for the promotion server's client (DalriVex.Center.Client): there is no server. Every
 // call succeeds at once, calling back synchronously. There are no offers or rewards unless a test
-// gives them with AddOffer / AddReward; the next Start or Check delivers them, each once.
+// gives them with AddOffer / AddReward, and no reward of this game's own (0 and no icon) unless a
+// test gives it with SetMyReward; the next Start or Check delivers them, each once.
 // Test hook: FailNextStart makes the next Start not sent, calling back with the error given.
 using System;
 using System.Collections.Generic;
@@ -18,9 +19,13 @@ namespace DalriVex.Center.Client
         static List<Response.Offer> pendingOffers = new List<Response.Offer>();
         static List<Reward> pendingRewards = new List<Reward>();
         static string startError;
+        static int pendingMyRewardAmount;
+        static string pendingMyRewardUrl;
 
         List<Response.Offer> offers = new List<Response.Offer>();
         List<Reward> rewards = new List<Reward>();
+        int myRewardAmount;
+        string myRewardUrl = string.Empty;
         bool test;
         bool startSent;
 
@@ -37,6 +42,14 @@ namespace DalriVex.Center.Client
         public static void AddReward(Reward reward)
         {
             pendingRewards.Add(reward);
+        }
+
+        // What a player gets for installing an offered game, and the icon of it, as the server
+        // sends them with a start.
+        public static void SetMyReward(int amount, string url)
+        {
+            pendingMyRewardAmount = amount;
+            pendingMyRewardUrl = url;
         }
 
         public static void FailNextStart(string error)
@@ -68,12 +81,12 @@ namespace DalriVex.Center.Client
 
         public int MyRewardAmount
         {
-            get { return 0; }
+            get { return myRewardAmount; }
         }
 
         public string MyRewardUrl
         {
-            get { return string.Empty; }
+            get { return myRewardUrl; }
         }
 
         public void Start(Action<int, string> callback)
@@ -114,6 +127,12 @@ namespace DalriVex.Center.Client
             pendingOffers.Clear();
             rewards = new List<Reward>(pendingRewards);
             pendingRewards.Clear();
+            if (pendingMyRewardUrl != null)
+            {
+                myRewardAmount = pendingMyRewardAmount;
+                myRewardUrl = pendingMyRewardUrl;
+                pendingMyRewardUrl = null;
+            }
         }
     }
 }

@@ -367,7 +367,7 @@ namespace UnityEngine
             return Math.Max(1, (int)Math.Round(seconds * 30f));
         }
 
-        // One command of the host (DESIGN.md "The host's commands"); false when the loop should end.
+        // One command of the host (README, "Start the game": the list of the host's commands); false when the loop should end.
         public static bool Execute(string line)
         {
             line = line.Trim();
@@ -461,10 +461,11 @@ namespace UnityEngine
                 Console.WriteLine("no control " + arg);
                 return;
             }
+            // As in Unity, the control answers when its touch ends, in that same frame.
             Vector2 c = r.center;
-            nextTouches.Add(MakeTouch(c.x, Screen.height - c.y, TouchPhase.Began, Vector2.zero));
+            TouchFrame(c.x, Screen.height - c.y, TouchPhase.Began, Vector2.zero);
+            nextTouches.Add(MakeTouch(c.x, Screen.height - c.y, TouchPhase.Ended, Vector2.zero));
             Frame(true, c);
-            TouchFrame(c.x, Screen.height - c.y, TouchPhase.Ended, Vector2.zero);
         }
 
         static void Drag(Vector2 from, Vector2 to)

@@ -32,8 +32,13 @@ namespace UnityEngine.IMGUI
         static List<List<GUILayoutUtility.Record>> s_Records = new List<List<GUILayoutUtility.Record>>();
         static List<Clip> s_Clips = new List<Clip>();
         static bool s_TapPending;
-        static bool s_TapHeld;
         static Vector2 s_Tap;
+        // The frame's touch in GUI space; the first clickable control under it when it begins takes it.
+        static bool s_Held;
+        static bool s_PressBegan;
+        static Vector2 s_Touch;
+        static bool s_HotRepeat;
+        static Rect s_Hot;
         static string s_PendingText;
         static int s_PendingField = -1;
         static int s_FieldCount;
@@ -41,6 +46,14 @@ namespace UnityEngine.IMGUI
         public static void RunFrame(IList<Action> onGUIs, bool hasTap, Vector2 tapGuiPoint)
         {
             s_Drawing = new List<Drawn>();
+            Touch[] touches = Input.touches;
+            s_Held = touches.Length > 0 && touches[0].phase != TouchPhase.Ended;
+            s_PressBegan = touches.Length > 0 && touches[0].phase == TouchPhase.Began;
+            s_HotRepeat = s_HotRepeat && !s_PressBegan;
+            if (touches.Length > 0)
+            {
+                s_Touch = new Vector2(touches[0].position.x, Screen.height - touches[0].position.y);
+            }
             Pass(onGUIs, EventType.Layout);
             if (hasTap)
             {
@@ -52,9 +65,7 @@ namespace UnityEngine.IMGUI
                 Pass(onGUIs, EventType.Layout);
             }
             s_Drawing = new List<Drawn>();
-            s_TapHeld = hasTap;
             Pass(onGUIs, EventType.Repaint);
-            s_TapHeld = false;
             s_LastFrame = s_Drawing;
             s_PendingText = null;
             s_PendingField = -1;
@@ -178,8 +189,14 @@ namespace UnityEngine.IMGUI
                 d.rect = screen;
                 d.enabled = GUI.enabled;
                 s_Drawing.Add(d);
-                // As in Unity, a repeat button answers true while it repaints held down.
-                if (kind == "RepeatButton" && s_TapHeld && GUI.enabled && screen.Contains(s_Tap))
+                if (s_PressBegan && clickable && GUI.enabled && screen.Contains(s_Touch))
+                {
+                    s_PressBegan = false;
+                    s_HotRepeat = kind == "RepeatButton";
+                    s_Hot = screen;
+                }
+                // As in Unity, a repeat button answers true while it repaints held down by the touch that began on it.
+                if (kind == "RepeatButton" && s_HotRepeat && s_Held && GUI.enabled && screen == s_Hot && screen.Contains(s_Touch))
                 {
                     return true;
                 }
