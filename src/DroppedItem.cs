@@ -114,7 +114,7 @@ public class DroppedItem : MonoBehaviour
         }
         else
         {
-            transform.position = pos + Vector3.up * Mathf.Sin(startRandom + Time.timeSinceLevelLoad) * 0.1f;
+            transform.position = desiredPos + Vector3.up * Mathf.Sin(startRandom + Time.timeSinceLevelLoad) * 0.1f;
         }
     }
 }

@@ -1329,7 +1329,7 @@ public class GameGUI : MonoBehaviour {
             if (deltaTime < freeTime + showLength && deltaTime > freeTime) {
                 // After the shrink, a white flash over the stat row rises and falls across the
                 // next second and peaks halfway through it.
-                var a = 1 - Mathf.Clamp01(Mathf.Abs(deltaTime - freeTime + showLength*0.5f)/showLength);
+                var a = 1 - Mathf.Clamp01(Mathf.Abs(deltaTime - freeTime - showLength*0.5f)/showLength);
                 GUI.color = Color.white * a;
                 GUI.DrawTexture(GUILayoutUtility.GetLastRect(), whitePixel);
                 GUI.color = Color.white;
@@ -1635,7 +1635,7 @@ public class GameGUI : MonoBehaviour {
     void DrawPlayerBlood() {
         float size = Mathf.Min(Screen.width * 0.5f, Loader.GetTexture("Pgd_LT").width);
         // The red frame begins once health drops below half and is fully opaque at zero.
-        float health = Mathf.Clamp01(CharacterManager.Current.Health / CharacterManager.Current.Bonuses[BonuseType.Health] + 0.5f);
+        float health = Mathf.Clamp01(CharacterManager.Current.Health / CharacterManager.Current.Bonuses[BonuseType.Health] * 2);
         if (health < 1) {
             GUI.color  = new Color(1,0.1f,0.1f,1-health);
             GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height * 0.75f), Loader.GetTexture("blood_frame"));

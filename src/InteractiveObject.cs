@@ -28,6 +28,10 @@ public class InteractiveObject : MonoBehaviour
             // Speed 999 makes the clip end almost at once, to show a restored end pose.
             this.animation[name].speed = 999f;
         }
+        else
+        {
+            this.animation[name].speed = 1f;
+        }
 
         this.animation.Play(name);
     }

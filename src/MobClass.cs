@@ -52,6 +52,11 @@ public class MobClass : MonoBehaviour
 	
 	public virtual void TakeDamage(float damage,Vector2 pos)
 	{
+		// A hit after the one that killed the mob in the same frame does nothing.
+		if (Health <= 0)
+		{
+			return;
+		}
 		if (TakeHitSound != null)
 		{
 			SoundManager.Play(TakeHitSound,transform.position,1);

@@ -21,7 +21,7 @@ public class PathFinder : MonoBehaviour
 	public static PathFinder inst;
 	private static Dictionary<Direction, Vector2> dirs;
 	
-	private int findLen = 1;
+	private int findLen = -1;
 	private PathPoint endPoint, startPoint;
 	private MazeCell[,] Cells;
 	private Transform parentTransform;

@@ -125,7 +125,7 @@ public class PlayerController : MonoBehaviour {
         var prefab = Instantiate(Loader.GetObject("FireBallPrefab")) as GameObject;
         var er = new Ray(transform.position, (transform.position - objPos).normalized);
         prefab.transform.position = objPos;
-        prefab.transform.forward = er.origin;
+        prefab.transform.forward = er.direction;
 
         FlyAndDie.Init(prefab, 100, er.direction * 3, 5, Loader.GetObject("FireHitPrefab") as GameObject, false, true);
 

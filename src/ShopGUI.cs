@@ -71,13 +71,15 @@ public class ShopGUI
 
     /// <summary>
     /// With close, on the main page, or in free-key mode, the shop closes. Otherwise it only
-    /// returns to the main page. The key highlight is cleared in both cases.
+    /// returns to the main page. Closing drops an unclaimed free key, which the chest offers again.
+    /// The key highlight is cleared in both cases.
     /// </summary>
     public static void Back(bool close = false)
     {
         if (close || currentWindow == WindowTypeEnum.Main || freeKey)
         {
             IsShopOpened = false;
+            freeKey = false;
         }
         else
         {

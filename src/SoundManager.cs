@@ -102,8 +102,12 @@ public class SoundManager
 	
 	public void Play(string sound, Vector3 position, float volume = 1)
 	{
-		// This overload does not check Enabled, so it plays even when sound is off. The clip is
-		// looked up twice.
+		if (!Instance.Enabled)
+		{
+			return;
+		}
+		
+		// The clip is looked up twice.
 		if (Loader.GetObject<AudioClip>(sound) == null)
 		{
 			Debug.LogWarning("Not found sound: " + sound);
@@ -124,7 +128,7 @@ public class SoundManager
 		audio.minDistance = 0;
 		audio.maxDistance = 4;
 		audio.rolloffMode = AudioRolloffMode.Linear;
-		audio.PlayOneShot(sound);
+		audio.PlayOneShot(sound, volume);
 		
 		// The temporary object is destroyed after 5 seconds whatever the clip length, so longer
 		// clips are cut off.

@@ -179,17 +179,19 @@ public class WorldLoader : GameBehaviour
         var usableobjectsStatuses = new Dictionary<string, ObjectActionEnum>();
         foreach (UsableObjectBehaviour uobj in world.GetComponentsInChildren<UsableObjectBehaviour>())
         {
-            usableobjectsStatuses.Add(uobj.gameObject.name, uobj.Status);
+            if (!usableobjectsStatuses.ContainsKey(uobj.gameObject.name))
+                usableobjectsStatuses.Add(uobj.gameObject.name, uobj.Status);
         }
 
         var doorOpenConditions = new Dictionary<string, ActivationCondition[]>();
         foreach (DoorOpen door in world.GetComponentsInChildren<DoorOpen>())
         {
-            // A duplicate door name is logged, but the Add below still throws on it.
+            // A duplicate door name is logged and skipped, so the first door's conditions are kept.
             if (doorOpenConditions.ContainsKey(door.gameObject.name))
             {
                 Debug.LogWarning("error in door " + door.gameObject.name + " " +
                                  door.transform.parent.gameObject.name);
+                continue;
             }
             doorOpenConditions.Add(door.gameObject.name, door.ActivationConditions);
         }
@@ -262,7 +264,8 @@ public class WorldLoader : GameBehaviour
         var usableobjectsStatuses = new Dictionary<string, ObjectActionEnum>();
         foreach (UsableObjectBehaviour uobj in world.GetComponentsInChildren<UsableObjectBehaviour>())
         {
-            usableobjectsStatuses.Add(uobj.gameObject.name, uobj.Status);
+            if (!usableobjectsStatuses.ContainsKey(uobj.gameObject.name))
+                usableobjectsStatuses.Add(uobj.gameObject.name, uobj.Status);
         }
 
         var doorOpenConditions = new Dictionary<string, ActivationCondition[]>();
@@ -272,6 +275,7 @@ public class WorldLoader : GameBehaviour
             {
                 Debug.LogWarning("error in door " + door.gameObject.name + " " +
                                  door.transform.parent.gameObject.name);
+                continue;
             }
             doorOpenConditions.Add(door.gameObject.name, door.ActivationConditions);
         }

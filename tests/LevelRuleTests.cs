@@ -95,6 +95,11 @@ public class LevelRuleTests
             run.Do("wait 1");
             Hero.Tap(run);
             GameObject world = WorldBehaviour.instance;
+            // A second door of the same name is left out of the save.
+            var door = world.GetComponentInChildren<DoorOpen>();
+            var twin = (GameObject)Object.Instantiate(door.gameObject);
+            twin.name = door.gameObject.name;
+            twin.transform.parent = door.transform.parent;
             foreach (bool ios in new[] { false, true })
             {
                 if (ios)

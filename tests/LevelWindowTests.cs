@@ -43,7 +43,10 @@ public class LevelWindowTests
             DoubleTap(run, inventory.items[0]);
             Assert.Same(armour, inventory.equip[3].Item);
             Assert.Equal(defence + armour.Parametres[BonuseType.Defence], hero.Bonuses[BonuseType.Defence], 0.01f);
+            // With sound off, the unequip plays no sound at the camera.
+            SoundManager.Instance.Enabled = false;
             DoubleTap(run, inventory.equip[3]);
+            Assert.Null(GameObject.Find("sound_dress_down"));
             Assert.Same(armour, inventory.items[0].Item);
             Assert.DoesNotContain("Can't put it here", run.Screen);
             Assert.Equal(defence, hero.Bonuses[BonuseType.Defence], 0.01f);

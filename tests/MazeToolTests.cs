@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -14,9 +15,14 @@ public class MazeToolTests
     [Fact]
     public void FindPathGivesTheShortestOpenPathWithinItsSteps()
     {
-        using (new GameRun())
+        using (var run = new GameRun())
         {
             var cells = Room.OpenCells(3);
+            // The path view marks the found path without its start cell.
+            var marks = new GameObject("marks").transform;
+            new GameObject("path").AddComponent<PathFinder>().StartFinding(cells[0, 0], cells[2, 0], cells, marks);
+            run.Do("wait 1.1");
+            Assert.Equal(2, marks.Cast<Transform>().Count());
             var path = PathFinder.FindPath(cells, cells[0, 0], cells[2, 0], -1);
             Assert.Equal(2, path.Count);
             Assert.Same(cells[2, 0], path[0].Point);

@@ -182,7 +182,7 @@ public class WorldObjectTests
     }
 
     [Fact]
-    public void MobsWithAKeyDieBeforeAnyChestIsOpenedAndTheKeyDropsOncePerWorld()
+    public void MobsWithAKeyDieOnceBeforeAnyChestIsOpenedAndTheKeyDropsOncePerWorld()
     {
         var room = new Room();
         using (room.Run)
@@ -201,7 +201,10 @@ public class WorldObjectTests
             }
             room.Play();
             float exp = room.Hero.Exp;
-            Room.Find<MobClass>("mob0").TakeDamage(10, Vector2.zero);
+            // A second hit in the frame of the kill finds the mob dead.
+            var first = Room.Find<MobClass>("mob0");
+            first.TakeDamage(10, Vector2.zero);
+            first.TakeDamage(10, Vector2.zero);
             Room.Find<MobClass>("mob2").TakeDamage(10, Vector2.zero);
             room.Run.Do("wait 3");
             Assert.Null(Room.Find<MobClass>("mob0"));
@@ -223,7 +226,10 @@ public class WorldObjectTests
             chest.KeyId = 9;
             room.Play();
 
-            room.Run.Do("touch 360 700", "wait 0.5", "click Stone key", "wait 0.5");
+            // Backing out of the free key leaves the shop as it was; the chest offers it again.
+            room.Run.Do("touch 360 700", "wait 0.5", "click Back", "wait 0.3", "click buttonShop", "wait 0.3");
+            Assert.Contains("shopStats", room.Run.Screen);
+            room.Run.Do("click Back", "wait 0.3", "touch 360 700", "wait 0.5", "click Stone key", "wait 0.5");
             Assert.True(room.Hero.Inventory.IsHaveItem(9));
             room.Run.Do("touch 360 700", "wait 0.5");
             Assert.False(room.Hero.Inventory.IsHaveItem(9));
@@ -442,10 +448,13 @@ public class WorldObjectTests
             ExpOrb.Init(50).transform.position = new Vector3(3, 0.8f, 3);
             Database.DropItemById(9, new MazeCell(1, 0).WorldPosition);
             Database.DropItemById(8, new MazeCell(1, 1).WorldPosition);
+            // A drop out of the hero's reach hovers where it landed.
+            var far = DroppedItem.Init(Database.GetUsableItem(new CustomVector(1, 1), BonuseType.Health), new MazeCell(1, 2).WorldPosition, Vector3.right);
             room.Run.Do("wait 1.5", "touch 360 500", "wait 0.1");
             Assert.True(room.Hero.Inventory.IsHaveItem(8));
             Assert.Equal(1, Room.Dropped(9));
             room.Run.Do("wait 2");
+            Assert.Equal(4f, far.transform.position.x, 2);
             Assert.Equal(exp + 50, room.Hero.Exp);
             Assert.True(room.Hero.Inventory.IsHaveItem(9));
 
