@@ -191,8 +191,12 @@ public class SdkTests
         using (var run = new GameRun())
         {
             GiveOffer(run, 7, 360, 640, "300,0,60,60");
+            // An offer whose portrait image can't be had is left out until an attempt loads it.
+            var broken = GiveOffer(run, 6, 360, 640, "300,0,60,60");
+            string image = broken.portraitImage;
+            broken.portraitImage = image + ".lost";
             run.Restart();
-            Assert.Contains("SGPromo got 1 offers", run.Output);
+            Assert.Contains("SGPromo got 2 offers", run.Output);
             Hero.Enter(run);
             Assert.True(SGPromo.IsShowingBanner);
             // The background and the banner, filling the screen; the game draws nothing meanwhile.
@@ -205,6 +209,10 @@ public class SdkTests
             var results = new List<SGPromo.PromoStatusEnum>();
             SGPromo.ShowPromo(results.Add);
             Assert.Equal(new[] { SGPromo.PromoStatusEnum.Skipped }, results);
+            broken.portraitImage = image;
+            run.Do("wait 6");
+            SGPromo.ShowPromo();
+            Assert.True(SGPromo.IsShowingBanner);
         }
     }
 

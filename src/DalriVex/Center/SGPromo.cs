@@ -254,7 +254,8 @@ namespace DalriVex.Center {
 				Debug.Log(string.Format("SGPromo got {0} offers", SGCenter.Client.Offers.Count()));
 			}
 			foreach (var offer in SGCenter.Client.Offers) {
-				// Each offer gets up to three attempts, 5 s apart, and is dropped after the third.
+				// Each offer gets up to three attempts, 5 s apart, to load both images, and is dropped
+				// after the third.
 				for(int trying = 0; trying < 3; trying++) {
 					var poffer = new PromoOffer(offer);
 					var landWWW = new WWW(poffer.landscapeImageUrl);
@@ -263,7 +264,7 @@ namespace DalriVex.Center {
 					var portWWW = new WWW(poffer.portraitImageUrl);
 					yield return portWWW;
 					portWWW.LoadImageIntoTexture(poffer.portraitImage);
-					if (poffer.landscapeImage != null || poffer.portraitImage != null) {
+					if (string.IsNullOrEmpty(landWWW.error) && string.IsNullOrEmpty(portWWW.error)) {
 						offers.Add(poffer);
 						break;
 					}

@@ -33,7 +33,7 @@ namespace DalriVex.Center {
 		public delegate void DAuthenticateResult(bool result, string error);
 
 		/// <summary>
-		/// Holds the last result seen by Awake or Authenticate.
+		/// Holds the last result seen by Awake or Authenticate; Logout clears it.
 		/// </summary>
 		public static bool IsConnected {
 			get {
@@ -44,17 +44,20 @@ namespace DalriVex.Center {
 		public static void Authenticate(DAuthenticateResult callback = null) {
 			Debug.Log("Connecting to Play Services...");
 			Action<string> successDelegate = null;
-			// The handler is declared as null first so it can unsubscribe itself once it fires.
+			Action<string> failDelegate = null;
+			// The handlers are declared as null first so that either one, once it fires, can
+			// unsubscribe both.
 			successDelegate = delegate(string data) {
 				Prime31.GPGManager.authenticationSucceededEvent -= successDelegate;
+				Prime31.GPGManager.authenticationFailedEvent -= failDelegate;
 				connected = true;
 				Debug.Log("StoreGameServices Connected!");
 				if (callback != null) {
 					callback(true, data);
 				}
 			};
-			Action<string> failDelegate = null;
 			failDelegate = delegate(string data) {
+				Prime31.GPGManager.authenticationSucceededEvent -= successDelegate;
 				Prime31.GPGManager.authenticationFailedEvent -= failDelegate;
 				connected = false;
 				Debug.LogWarning("StoreGameServices Failed to connect! " + data);
@@ -71,6 +74,7 @@ namespace DalriVex.Center {
 
 		public static void Logout() {
 			Prime31.PlayGameServices.signOut ();
+			connected = false;
 		}
 
 		#endregion

@@ -88,7 +88,7 @@ namespace DalriVex.Center
 			//Initialize the Ads service:
 			if (Advertisement.isSupported)
 			{ //If the current system supports video
-				Advertisement.Initialize(SGCenter.instance.adsSettings.android.unityAdsId, Debug.isDebugBuild);
+				Advertisement.Initialize(Application.platform == RuntimePlatform.IPhonePlayer ? SGCenter.instance.adsSettings.ios.unityAdsId : SGCenter.instance.adsSettings.android.unityAdsId, Debug.isDebugBuild);
 			}
 			else
 			{
