@@ -76,8 +76,8 @@ namespace DalriVex.Center
 		/// <param name="product">Product we're going to get the group from.</param>
 		public static string GetGroup(this IAPProduct product)
 		{
-			var array = product.productId.Split('.');
-			return String.Join(".", array.Take(array.Length-1).ToArray());
+			var parts = product.productId.Split('.');
+			return String.Join(".", parts.Take(parts.Length-1).ToArray());
 		}
 	}
 

@@ -184,12 +184,12 @@ namespace DalriVex.Center
 
         static void ApplyItem(IAPProduct product, bool consumable, DBuyResult callback, string zone = "")
         {
-            System.Action<bool, string, string> applyItemCallback = (result, error, signature) =>
+            System.Action<bool, string, string> applyItemCallback = (result, receiptOrError, signature) =>
             {
 				if (result)
 				{
 					SGAnalytics.NewBusinessEvent(product, zone);
-                    checkPaymentFunction(product, error, signature, purchaseResult =>
+                    checkPaymentFunction(product, receiptOrError, signature, purchaseResult =>
                     {
                         if (purchaseResult)
                         {
@@ -204,14 +204,14 @@ namespace DalriVex.Center
                 }
                 else
                 {
-                    if (consumable && error.IndexOf("Item Already Owned") >= 0 )
+                    if (consumable && receiptOrError.IndexOf("Item Already Owned") >= 0 )
 					{
 						//. try to consume
 						GoogleIAB.consumeProduct(product.productId);
-						callback(false, product, error);
+						callback(false, product, receiptOrError);
 					}
 					else
-					callback(false, product, error);
+					callback(false, product, receiptOrError);
                 }
             };
 

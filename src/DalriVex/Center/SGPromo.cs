@@ -275,8 +275,7 @@ namespace DalriVex.Center {
 			
 		ScreenOrientation GetDeviceOrientation()
 		{
-			var so = Screen.orientation;
-			return so;
+			return Screen.orientation;
 		}
 
 
@@ -339,10 +338,10 @@ namespace DalriVex.Center {
 			var rect = showingPromo.GetCloseButtonRectUV(GetDeviceOrientation());
 			// The close area is given as fractions of the drawn banner, so it follows the banner's
 			// on-screen size and offset.
-			Rect notchRect = new Rect(bannerRect.x + bannerRect.width * rect.x, bannerRect.y + bannerRect.height * rect.y, bannerRect.width * rect.width, bannerRect.height * rect.height);
+			Rect closeRect = new Rect(bannerRect.x + bannerRect.width * rect.x, bannerRect.y + bannerRect.height * rect.y, bannerRect.width * rect.width, bannerRect.height * rect.height);
 			// Touch positions count y from the bottom and GUI rects from the top, so y is flipped
 			// before the hit test. A touch inside the close area counts as not clicked.
-			if (notchRect.Contains(new Vector2(position.x, Screen.height - position.y))) {
+			if (closeRect.Contains(new Vector2(position.x, Screen.height - position.y))) {
 				HideBanner(false);
 			} else {
 				HideBanner(true);
@@ -358,16 +357,14 @@ namespace DalriVex.Center {
 		{
 			// With b = 0 and c = 1 this returns 0 at t = 0 and 1 at t = d. The 1.70158 term causes
 			// the overshoot.
-			var s = c;
-			var z = (double)t / d;
-			t = z - 1;
-			return s * (t * t * (2.70158 * t + 1.70158) + 1) + b;
+			t = t / d - 1;
+			return c * (t * t * (2.70158 * t + 1.70158) + 1) + b;
 		}
 
 		void Update() {
 			// Eases the banner from 0 to full size over 0.5 s after ShowPromo resets startTime. It
 			// overshoots to about 1.09 at 0.25 s and then settles at exactly 1.
-			sizeK = (float)BackEaseOut((float)Mathf.Clamp(Time.time - startTime, 0, 0.5f), 0, 1, 0.5);
+			sizeK = (float)BackEaseOut(Mathf.Clamp(Time.time - startTime, 0, 0.5f), 0, 1, 0.5);
 			
 			if (!string.IsNullOrEmpty(needOpenUrl)) {
 				Application.OpenURL(needOpenUrl);
