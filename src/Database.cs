@@ -41,7 +41,7 @@ public class Database
     {
         // Seeds one shared generator for all the static methods below.
         rand = new System.Random();
-        var textAssets = Resources.Load("Text/items", typeof(TextAsset)) as TextAsset;
+        var itemsTextAsset = Resources.Load("Text/items", typeof(TextAsset)) as TextAsset;
         var bonusesTextAsset = Resources.Load("Text/bonuses", typeof(TextAsset)) as TextAsset;
         
         gearItems = new ListPlus<ItemGear>();
@@ -82,13 +82,13 @@ public class Database
 
 
         XmlDocument itemsXml = new XmlDocument();
-        itemsXml.LoadXml (textAssets.text);
+        itemsXml.LoadXml (itemsTextAsset.text);
         // Gear has to be read after the range tables above are filled, because each item copies
         // its level's range while it is read.
-        ReadGearItems (itemsXml["root"]["weapon"], (int)InventorySlot.Weapon, WeaponRangeDamage);
-        ReadGearItems (itemsXml["root"]["helm"], (int)InventorySlot.Helm, ArmorRangeHeadShoes);
-        ReadGearItems (itemsXml["root"]["chest"], (int)InventorySlot.Armor, ArmorRangeChest);
-        ReadGearItems (itemsXml["root"]["shoes"], (int)InventorySlot.Shoes, ArmorRangeHeadShoes);
+        ReadGearItems (itemsXml["root"]["weapon"], InventorySlot.Weapon, WeaponRangeDamage);
+        ReadGearItems (itemsXml["root"]["helm"], InventorySlot.Helm, ArmorRangeHeadShoes);
+        ReadGearItems (itemsXml["root"]["chest"], InventorySlot.Armor, ArmorRangeChest);
+        ReadGearItems (itemsXml["root"]["shoes"], InventorySlot.Shoes, ArmorRangeHeadShoes);
 
         potions = new ListPlus<ItemPotions>();
         ReadPotions(itemsXml["root"]["potions"]);
@@ -106,7 +106,7 @@ public class Database
         ReadBonuses(bonusXml["root"]["prefixes"]["weapon"], "prefix_", PrefixesWeapon);
     }
 
-    private void ReadBonuses(XmlNode bonusNode, string name, ListPlus<StuffBonus> target)
+    private void ReadBonuses(XmlNode bonusNode, string keyPrefix, ListPlus<StuffBonus> target)
     {
         foreach (XmlNode item in bonusNode.ChildNodes)
         {
@@ -117,13 +117,12 @@ public class Database
             newBonus.Id = int.Parse(item.Attributes["id"].Value);
             // Prefixes the data text with "suffix_" or "prefix_" to form the key for the bonus
             // name.
-            newBonus.BaseName = name + item.InnerText;
+            newBonus.BaseName = keyPrefix + item.InnerText;
             newBonus.Level = int.Parse(item.Attributes["level"].Value);
             // The range is written as "min-max", for example "3-8"; a negative bound would split
             // into the wrong parts.
-            var arrNum = item.Attributes["range"].Value.Split(new char[] {'-'});
-            CustomVector range = new CustomVector(int.Parse(arrNum[0]), int.Parse(arrNum[1]));
-            newBonus.Range = range;
+            var bounds = item.Attributes["range"].Value.Split(new char[] {'-'});
+            newBonus.Range = new CustomVector(int.Parse(bounds[0]), int.Parse(bounds[1]));
             target.Add(newBonus);
         }
     }
@@ -295,14 +294,13 @@ public class Database
         float scaleVal = scale;
         if (scale < 0)
             scaleVal = (float)rand.NextDouble();
-        var newItem = GetCustomItem(itemLevel, stat, slot, scaleVal, quality);
-        return newItem;
+        return GetCustomItem(itemLevel, stat, slot, scaleVal, quality);
     }
 
     public static void DropItem(InventoryItem item, Vector3 position, bool exactPos = false)
     {
         // Exact drops land on the spot; all others are scattered within 0.3 units.
-        var shift =  new Vector2(0, 0);
+        var shift =  Vector2.zero;
         if(!exactPos)
             shift = UnityEngine.Random.insideUnitCircle * 0.3f;
         DroppedItem.Init(item, position, new Vector3(shift.x, 0, shift.y));

@@ -94,24 +94,24 @@ public class WorldLoader : GameBehaviour
         };
         #endregion
 
-        bool HideDropIndicators = true;
+        bool showScriptObjects = true;
         try
         {
             foreach (Container container in world.GetComponentsInChildren<Container>())
             {
-                foreach (var fixedit in container.FixedItems)
+                foreach (var itemId in container.FixedItems)
                 {
-                    if (options.Keys.ContainsKey(fixedit)) options.Keys[fixedit]++;
+                    if (options.Keys.ContainsKey(itemId)) options.Keys[itemId]++;
                 }
             }
 
             // When no save file exists LoadWorld returns false, and "_scriptObjects" stays active;
             // after a restore it is deactivated.
-            HideDropIndicators = !LoadWorld(world,maze,id,playerId);
+            showScriptObjects = !LoadWorld(world,maze,id,playerId);
            
             var scriptsObject = GameObject.Find("_scriptObjects");
             
-            if (scriptsObject != null) scriptsObject.SetActive(HideDropIndicators);
+            if (scriptsObject != null) scriptsObject.SetActive(showScriptObjects);
         }
         catch (Exception ex)
         {
@@ -125,11 +125,11 @@ public class WorldLoader : GameBehaviour
         var endPositionMap = world.transform.FindChild("endPoint").position;
         // Converts a world position to a cell index assuming cells are 2 units wide and centred on
         // odd coordinates: x = 5 gives 5/2 - 0.5 = 2.
-        var indexX = (int) Mathf.RoundToInt(startPositionMap.x / 2 - 0.5f);
-        var indexZ = (int) Mathf.RoundToInt(startPositionMap.z / 2 - 0.5f);
+        var indexX = Mathf.RoundToInt(startPositionMap.x / 2 - 0.5f);
+        var indexZ = Mathf.RoundToInt(startPositionMap.z / 2 - 0.5f);
         maze.StartPoint = cells[indexX, indexZ];
-        indexX = (int)Mathf.RoundToInt(endPositionMap.x / 2 - 0.5f);
-        indexZ = (int)Mathf.RoundToInt(endPositionMap.z / 2 - 0.5f);
+        indexX = Mathf.RoundToInt(endPositionMap.x / 2 - 0.5f);
+        indexZ = Mathf.RoundToInt(endPositionMap.z / 2 - 0.5f);
         maze.EndPoint = cells[indexX, indexZ];
 
         return maze;
@@ -223,7 +223,7 @@ public class WorldLoader : GameBehaviour
         var startDirection = GameBehaviour.inst.player.currentDirection;
 
         // Slot 2 is always true and is never read back on load.
-        var obj = new object[]
+        var record = new object[]
         {
             startPosition,
             startDirection,
@@ -236,7 +236,7 @@ public class WorldLoader : GameBehaviour
 			controlledByplayer,
 			stage
         };
-        Options.Serialize(obj, GetSaveFileName(id, playerId));
+        Options.Serialize(record, GetSaveFileName(id, playerId));
     }
     
     /// <summary>
@@ -306,7 +306,7 @@ public class WorldLoader : GameBehaviour
         var startPosition = new Vector3S { Value = GameBehaviour.inst.player.CurrentPoint.WorldPosition };
         var startDirection = GameBehaviour.inst.player.currentDirection;
 
-        var obj = new object[]
+        var record = new object[]
         {
             startPosition,
             startDirection,
@@ -319,7 +319,7 @@ public class WorldLoader : GameBehaviour
 			BuildRecord(controlledByplayer),
 			stage
         };
-        Options.Serialize(obj, GetSaveFileName(id, playerId));
+        Options.Serialize(record, GetSaveFileName(id, playerId));
     }
 
     /// <summary>
@@ -395,12 +395,12 @@ public class WorldLoader : GameBehaviour
         // names saved from ObjectController components.
         var bigBoxesObject = GameObject.Find("movingObjects");
         if (bigBoxesObject != null)
-            foreach (Transform obj in bigBoxesObject.transform)
+            foreach (Transform box in bigBoxesObject.transform)
             {
-                if (bigBoxes.ContainsKey(obj.gameObject.name))
-                    obj.transform.position = bigBoxes[obj.gameObject.name].WorldPosition;
+                if (bigBoxes.ContainsKey(box.gameObject.name))
+                    box.transform.position = bigBoxes[box.gameObject.name].WorldPosition;
                 else
-                    Debug.LogWarning("LoadWorld:bigBoxes wrong item --> " + obj.gameObject.name);
+                    Debug.LogWarning("LoadWorld:bigBoxes wrong item --> " + box.gameObject.name);
             }
 
         foreach (InteractiveObject o in world.GetComponentsInChildren<InteractiveObject>())
@@ -479,12 +479,12 @@ public class WorldLoader : GameBehaviour
 
         var bigBoxesObject = GameObject.Find("movingObjects");
         if (bigBoxesObject != null)
-            foreach (Transform obj in bigBoxesObject.transform)
+            foreach (Transform box in bigBoxesObject.transform)
             {
-                if (bigBoxes.ContainsKey(obj.gameObject.name))
-                    obj.transform.position = bigBoxes[obj.gameObject.name].WorldPosition;
+                if (bigBoxes.ContainsKey(box.gameObject.name))
+                    box.transform.position = bigBoxes[box.gameObject.name].WorldPosition;
                 else
-                    Debug.LogWarning("LoadWorld:bigBoxes wrong item --> " + obj.gameObject.name);
+                    Debug.LogWarning("LoadWorld:bigBoxes wrong item --> " + box.gameObject.name);
             }
 
         foreach (InteractiveObject o in world.GetComponentsInChildren<InteractiveObject>())
@@ -511,11 +511,11 @@ public class WorldLoader : GameBehaviour
     private static Dictionary<string, T> GetRecord<T>(object raw)
     {
         var dict = new Dictionary<string, T>();
-        var val = (object[]) raw;
-        foreach (var pair in val)
+        var pairs = (object[]) raw;
+        foreach (var pair in pairs)
         {
-            var vals = (object[]) pair;
-            dict.Add((string) vals[0], (T) vals[1]);
+            var nameAndValue = (object[]) pair;
+            dict.Add((string) nameAndValue[0], (T) nameAndValue[1]);
         }
         return dict;
     }
