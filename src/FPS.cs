@@ -31,8 +31,7 @@ public class FPS : MonoBehaviour
 		{
 			float fps = accum/frames;
 			fpsRate = fps;
-			string format = System.String.Format("{0:F2} FPS",fps);
-			text = format;
+			text = System.String.Format("{0:F2} FPS",fps);
 			
 			timeleft = updateInterval;
 			accum = 0.0F;

@@ -92,17 +92,17 @@ public class GUIPlus
 	{
 		// Outline: the text is drawn four times in the inverted colour at full alpha, offset one
 		// pixel diagonally, then once on top in the original style. White text gets a black edge.
-		GUIStyle prewStyle = new GUIStyle(style);
+		GUIStyle outlineStyle = new GUIStyle(style);
 		Color col = style.normal.textColor;
-		prewStyle.normal.textColor = new Color(1-col.r,1-col.g,1-col.b,1);
+		outlineStyle.normal.textColor = new Color(1-col.r,1-col.g,1-col.b,1);
 		float offset = 1;
 		// Space is reserved once with the original style. The offset copies spill one pixel
 		// outside it.
 		Rect pos = GUILayoutUtility.GetRect(new GUIContent(text),style,opts);
-		GUI.Label(new Rect(pos.x - offset,pos.y - offset,pos.width,pos.height),text,prewStyle);
-		GUI.Label(new Rect(pos.x - offset,pos.y + offset,pos.width,pos.height),text,prewStyle);
-		GUI.Label(new Rect(pos.x + offset,pos.y - offset,pos.width,pos.height),text,prewStyle);
-		GUI.Label(new Rect(pos.x + offset,pos.y + offset,pos.width,pos.height),text,prewStyle);
+		GUI.Label(new Rect(pos.x - offset,pos.y - offset,pos.width,pos.height),text,outlineStyle);
+		GUI.Label(new Rect(pos.x - offset,pos.y + offset,pos.width,pos.height),text,outlineStyle);
+		GUI.Label(new Rect(pos.x + offset,pos.y - offset,pos.width,pos.height),text,outlineStyle);
+		GUI.Label(new Rect(pos.x + offset,pos.y + offset,pos.width,pos.height),text,outlineStyle);
 		GUI.Label(pos,text,style);
 	}
 	
@@ -111,14 +111,14 @@ public class GUIPlus
 	/// </summary>
 	public static void GUILabel(Rect pos,string text,GUIStyle style)
 	{
-		GUIStyle prewStyle = new GUIStyle(style);
+		GUIStyle outlineStyle = new GUIStyle(style);
 		Color col = style.normal.textColor;
-		prewStyle.normal.textColor = new Color(1-col.r,1-col.g,1-col.b,1);
+		outlineStyle.normal.textColor = new Color(1-col.r,1-col.g,1-col.b,1);
 		float offset = 1;
-		GUI.Label(new Rect(pos.x - offset,pos.y - offset,pos.width,pos.height),text,prewStyle);
-		GUI.Label(new Rect(pos.x - offset,pos.y + offset,pos.width,pos.height),text,prewStyle);
-		GUI.Label(new Rect(pos.x + offset,pos.y - offset,pos.width,pos.height),text,prewStyle);
-		GUI.Label(new Rect(pos.x + offset,pos.y + offset,pos.width,pos.height),text,prewStyle);
+		GUI.Label(new Rect(pos.x - offset,pos.y - offset,pos.width,pos.height),text,outlineStyle);
+		GUI.Label(new Rect(pos.x - offset,pos.y + offset,pos.width,pos.height),text,outlineStyle);
+		GUI.Label(new Rect(pos.x + offset,pos.y - offset,pos.width,pos.height),text,outlineStyle);
+		GUI.Label(new Rect(pos.x + offset,pos.y + offset,pos.width,pos.height),text,outlineStyle);
 		GUI.Label(pos,text,style);
 	}
 

@@ -19,13 +19,13 @@ public class GameGUI : MonoBehaviour {
     private bool blinkInventory;
     public bool IsShowMap {
         get {
-            return isshomap;
+            return isShowMap;
         }
         set {
             // The map is centred before it opens or closes. Showing the map also counts as
             // cinematic, so gameplay touches are ignored.
             MapGUI.inst.Center();
-            isshomap = value;
+            isShowMap = value;
             IsCinematic = value;
         }
     }
@@ -33,7 +33,7 @@ public class GameGUI : MonoBehaviour {
         get { return CharacterManager.Current; }
     }
     #region show windows
-    private bool isshomap = false;
+    private bool isShowMap = false;
     private bool isFullInventory = false, isShowInfo = false, isPause = false;
     private ModalMessage modalMessage;
 
@@ -131,9 +131,9 @@ public class GameGUI : MonoBehaviour {
         // Time scale is reset because a previous scene may have left it at 0 from a paused window.
         Time.timeScale = 1;
         inst = this;
-        TouchHelper.Instance.OnTouchDownEvent += new Action<Vector2, int>(OnTouchDown);
-        TouchHelper.Instance.OnDragEvent += new Action<Vector2, int>(OnTouchDrag);
-        TouchHelper.Instance.OnTouchUpEvent += new Action<Vector2, int>(OnTouchUp);
+        TouchHelper.Instance.OnTouchDownEvent += OnTouchDown;
+        TouchHelper.Instance.OnDragEvent += OnTouchDrag;
+        TouchHelper.Instance.OnTouchUpEvent += OnTouchUp;
         dropSlot = new InventorySlot();
         blackPixel = Loader.GetTexture("pixel_b");
         whitePixel = Loader.GetTexture("pixel_w");
@@ -153,9 +153,9 @@ public class GameGUI : MonoBehaviour {
         Resources.UnloadUnusedAssets();
         // Unsubscribing with a new delegate works because delegate equality compares target and
         // method.
-        TouchHelper.Instance.OnTouchDownEvent -= new Action<Vector2, int>(OnTouchDown);
-        TouchHelper.Instance.OnDragEvent -= new Action<Vector2, int>(OnTouchDrag);
-        TouchHelper.Instance.OnTouchUpEvent -= new Action<Vector2, int>(OnTouchUp);
+        TouchHelper.Instance.OnTouchDownEvent -= OnTouchDown;
+        TouchHelper.Instance.OnDragEvent -= OnTouchDrag;
+        TouchHelper.Instance.OnTouchUpEvent -= OnTouchUp;
     }
 
     #region button functions
@@ -226,16 +226,16 @@ public class GameGUI : MonoBehaviour {
         if (helpItem != null) {
             // SlotType values match equip indices: 0 and 1 are the hands, 2 the helm, 3 the
             // armour, 4 the boots. The same mapping is used in DrawItemSlot and DrawEquipItem.
-            if (help == HelpOptionsEnum.EquipHelm && helpItem.SlotType != 2) {
+            if (help == HelpOptionsEnum.EquipHelm && helpItem.SlotType != InventorySlot.Helm) {
                 touchSlot = null;
             }
-            if (help == HelpOptionsEnum.EquipArmor && helpItem.SlotType != 3) {
+            if (help == HelpOptionsEnum.EquipArmor && helpItem.SlotType != InventorySlot.Armor) {
                 touchSlot = null;
             }
-            if (help == HelpOptionsEnum.EquipBoots && helpItem.SlotType != 4) {
+            if (help == HelpOptionsEnum.EquipBoots && helpItem.SlotType != InventorySlot.Shoes) {
                 touchSlot = null;
             }
-            if (help == HelpOptionsEnum.EquipWeapon && helpItem.SlotType != 0 && helpItem.SlotType != 1) {
+            if (help == HelpOptionsEnum.EquipWeapon && helpItem.SlotType != InventorySlot.Weapon && helpItem.SlotType != InventorySlot.ShodWeapon) {
                 touchSlot = null;
             }
         }
@@ -318,23 +318,23 @@ public class GameGUI : MonoBehaviour {
         if (touchSlot != null) {
             // The hit test uses the centre of the dragged icon, not the finger, so the slot under
             // most of the icon receives it.
-            var posborders = pos + TouchShift + new Vector2(touchSlot.Position.width * 0.5f, touchSlot.Position.height * 0.5f);
+            var iconCenter = pos + TouchShift + new Vector2(touchSlot.Position.width * 0.5f, touchSlot.Position.height * 0.5f);
             List<InventorySlot> targerInv = new List<InventorySlot>();
             if (IsShowFullInventory) {
                 targerInv.AddRange(player.Inventory.items);
                 targerInv.AddRange(player.Inventory.equip);
             } else {
                 // Without the full inventory, only the two hand slots are valid drop targets.
-                targerInv.Add(player.Inventory.equip[0]);
-                targerInv.Add(player.Inventory.equip[1]);
+                targerInv.Add(player.Inventory.equip[InventorySlot.Weapon]);
+                targerInv.Add(player.Inventory.equip[InventorySlot.ShodWeapon]);
             }
             foreach (var inv in targerInv) {
-                if (inv.Position.Contains(posborders)) {
+                if (inv.Position.Contains(iconCenter)) {
                     // Weapons dropped on either hand go through TryEquipItem so that hand
                     // assignment stays with the inventory. The method returns early and leaves
                     // touchSlot to be cleared by that path.
                     if (touchSlot != null && touchSlot.Item != null && touchSlot.Item.IsWeapon && player.Inventory.IsSlotInEquip(inv)) {
-                        if (inv.SlotType == 0 || inv.SlotType == 1) {
+                        if (inv.SlotType == InventorySlot.Weapon || inv.SlotType == InventorySlot.ShodWeapon) {
                             player.TryEquipItem(touchSlot);
                             touchSlot = null;
                             return;
@@ -390,7 +390,7 @@ public class GameGUI : MonoBehaviour {
             }
             // The drop slot only has a real Position while the full inventory was drawn. Otherwise
             // it keeps the empty Rect set on close, which contains nothing.
-            if (help == HelpOptionsEnum.None && dropSlot.Position.Contains(posborders)) {
+            if (help == HelpOptionsEnum.None && dropSlot.Position.Contains(iconCenter)) {
                 if (!Database.CanDropItem(touchSlot.Item)) {
                     AddInfoText(L._("cant_destroy"));
                 } else {
@@ -427,21 +427,21 @@ public class GameGUI : MonoBehaviour {
     #endregion
 
     public void AddItemComparsion(ItemGear gear) {
-        var contInStock = player.Inventory.equip[gear.SlotType].Item;
+        var equippedItem = player.Inventory.equip[gear.SlotType].Item;
         if (gear.IsWeapon) {
-            if (player.Inventory.equip[0].Item != null && player.Inventory.equip[0].Item.IsWeapon) {
-                contInStock = player.Inventory.equip[0].Item;
-            } else if (player.Inventory.equip[1].Item != null && player.Inventory.equip[1].Item.IsWeapon) {
-                contInStock = player.Inventory.equip[1].Item;
+            if (player.Inventory.equip[InventorySlot.Weapon].Item != null && player.Inventory.equip[InventorySlot.Weapon].Item.IsWeapon) {
+                equippedItem = player.Inventory.equip[InventorySlot.Weapon].Item;
+            } else if (player.Inventory.equip[InventorySlot.ShodWeapon].Item != null && player.Inventory.equip[InventorySlot.ShodWeapon].Item.IsWeapon) {
+                equippedItem = player.Inventory.equip[InventorySlot.ShodWeapon].Item;
             } else {
-                contInStock = null;
+                equippedItem = null;
             }
         }
         IsShowFullInventory = true;
-        if (!(contInStock is ItemGear)) {
-            contInStock = null;
+        if (!(equippedItem is ItemGear)) {
+            equippedItem = null;
         }        
-        itemComparsion = new ItemComparsion(prevTouchSlot,gear, (ItemGear)contInStock);
+        itemComparsion = new ItemComparsion(prevTouchSlot,gear, (ItemGear)equippedItem);
         needCloseComparsion = false;
     }
 
@@ -702,8 +702,7 @@ public class GameGUI : MonoBehaviour {
 
     private void DrawComparsion(float buttonsHeight) {
         var progress = Mathf.Clamp01(showComparsionProgress);
-        var close = itemComparsion.Draw(Screen.height*0.05f, Screen.width, progress);
-        if (close) {
+        if (itemComparsion.Draw(Screen.height*0.05f, Screen.width, progress)) {
             needCloseComparsion = true;
         }
     }
@@ -788,8 +787,8 @@ public class GameGUI : MonoBehaviour {
     private void DrawModalMessage() {
         GUIStyle style = new GUIStyle();
         int padding = (int)(Screen.width * 0.07f);
-        int padding2 = (int)(Screen.height * 0.02f); 
-        style.padding = new RectOffset(padding, padding, padding, padding2);
+        int bottomPadding = (int)(Screen.height * 0.02f); 
+        style.padding = new RectOffset(padding, padding, padding, bottomPadding);
 
         if (modalMessage.NeedClose) {
             // A closing message fades over 0.25 s. Update removes it after the same 0.25 s, so the
@@ -825,12 +824,12 @@ public class GameGUI : MonoBehaviour {
             GUILayout.FlexibleSpace();
             GUILayout.BeginVertical(string.Empty, style);
             GUILayout.FlexibleSpace();
-            var c = GUILayoutUtility.GetRect(new GUIContent(modalMessage.Text), "center.H2");
+            var textRect = GUILayoutUtility.GetRect(new GUIContent(modalMessage.Text), "center.H2");
             GUILayout.FlexibleSpace();
             var buttonRect = GUILayoutUtility.GetRect(new GUIContent(L._("close")), "button", GUILayout.Height(Screen.height * 0.05f), GUILayout.ExpandWidth(true));
             GUILayout.EndVertical();
             GUI.DrawTexture(GUILayoutUtility.GetLastRect(), Loader.GetTexture("message_frame_filled"));
-            GUI.Label(c, new GUIContent(modalMessage.Text), "center.H2");
+            GUI.Label(textRect, new GUIContent(modalMessage.Text), "center.H2");
             if (GUIPlus.Button(buttonRect, L._("close")) && !modalMessage.NeedClose) {
                 modalMessage.Hide();
                 IsCinematic = false;
@@ -874,26 +873,26 @@ public class GameGUI : MonoBehaviour {
             // The distance is measured in touch space, where y is mirrored, so TouchShift.y is
             // subtracted. The icon appears only after the drag moves more than 5% of the screen
             // width, which keeps a plain tap from flashing it.
-            Vector2 tShift = new Vector2(startTouch.x + TouchShift.x, startTouch.y - TouchShift.y);
+            Vector2 startIconPos = new Vector2(startTouch.x + TouchShift.x, startTouch.y - TouchShift.y);
             Vector2 dragPos = new Vector2(DragPos.x, Screen.height - DragPos.y);
-            return Vector2.Distance(dragPos, tShift) > Screen.width * 0.05f;
+            return Vector2.Distance(dragPos, startIconPos) > Screen.width * 0.05f;
         }
         return false;
     }
 
     private void DrawArrows() {
-        var rotA = GUI.enabled && GameBehaviour.inst.player.CanRotate;
-        var move = GUI.enabled && GameBehaviour.inst.player.CanMove;
+        var canRotate = GUI.enabled && GameBehaviour.inst.player.CanRotate;
+        var canMove = GUI.enabled && GameBehaviour.inst.player.CanMove;
         GUILayout.BeginHorizontal();
-        var prGui = GUI.enabled;
+        var prevEnabled = GUI.enabled;
         // The left arrow stays enabled during the rotate tutorial even if GUI.enabled was cleared
         // for that step. The right arrow does not get this exception.
-        GUI.enabled = rotA || help == HelpOptionsEnum.rotate;
+        GUI.enabled = canRotate || help == HelpOptionsEnum.rotate;
         if (GUILayout.RepeatButton(string.Empty, "arrowLeft", optsLR) && GUI.enabled) {
             PlayerController.inst.RoratePlayer(-1);
         }
         GUILayout.BeginVertical();
-        GUI.enabled = move;
+        GUI.enabled = canMove;
 
         if (GUILayout.RepeatButton(string.Empty, "arrowUp", optsUD)) {
             PlayerController.inst.MovePlayer(true);
@@ -902,33 +901,33 @@ public class GameGUI : MonoBehaviour {
             PlayerController.inst.MovePlayer(false);
         }
         GUILayout.EndVertical();
-        GUI.enabled = rotA;
+        GUI.enabled = canRotate;
         if (GUILayout.RepeatButton(string.Empty, "arrowRight", optsLR)) {
             PlayerController.inst.RoratePlayer(1);
         }
-        GUI.enabled = prGui;
+        GUI.enabled = prevEnabled;
         GUILayout.EndHorizontal();
     }
 
     void DrawHandsButtons(float height, float width)    {
         GUILayout.BeginHorizontal();
         GUILayout.FlexibleSpace();
-        int drawLigh = -1;
+        int highlightHand = -1;
         if (help == HelpOptionsEnum.PotionUse) {
-            if (player.Inventory.equip[0].Item != null && player.Inventory.equip[0].Item is ItemPotions) {
-                drawLigh = 0;
+            if (player.Inventory.equip[InventorySlot.Weapon].Item != null && player.Inventory.equip[InventorySlot.Weapon].Item is ItemPotions) {
+                highlightHand = 0;
             }
             // If both hands hold potions, hand 1 is highlighted.
-            if (player.Inventory.equip[1].Item != null && player.Inventory.equip[1].Item is ItemPotions) {
-                drawLigh = 1;
+            if (player.Inventory.equip[InventorySlot.ShodWeapon].Item != null && player.Inventory.equip[InventorySlot.ShodWeapon].Item is ItemPotions) {
+                highlightHand = 1;
             }
         }
-        DrawEquipItem(0, Mathf.Min(height * 0.9f, width * 0.5f));
-        if (drawLigh == 0) {
+        DrawEquipItem(InventorySlot.Weapon, Mathf.Min(height * 0.9f, width * 0.5f));
+        if (highlightHand == 0) {
             LightCell();
         }
-        DrawEquipItem(1, Mathf.Min(height * 0.9f, width * 0.5f));
-        if (drawLigh == 1) {
+        DrawEquipItem(InventorySlot.ShodWeapon, Mathf.Min(height * 0.9f, width * 0.5f));
+        if (highlightHand == 1) {
             LightCell();
         }
         GUILayout.FlexibleSpace();
@@ -1052,10 +1051,10 @@ public class GameGUI : MonoBehaviour {
             }
             if (itemSlot.Item is ItemGear) {
                 var gear = itemSlot.Item as ItemGear;
-                if (help == HelpOptionsEnum.EquipHelm && gear.SlotType != 2 ||
-                    help == HelpOptionsEnum.EquipArmor && gear.SlotType != 3 ||
-                    help == HelpOptionsEnum.EquipBoots && gear.SlotType != 4 ||
-                    help == HelpOptionsEnum.EquipWeapon  && gear.SlotType != 0 && gear.SlotType != 1) {
+                if (help == HelpOptionsEnum.EquipHelm && gear.SlotType != InventorySlot.Helm ||
+                    help == HelpOptionsEnum.EquipArmor && gear.SlotType != InventorySlot.Armor ||
+                    help == HelpOptionsEnum.EquipBoots && gear.SlotType != InventorySlot.Shoes ||
+                    help == HelpOptionsEnum.EquipWeapon  && gear.SlotType != InventorySlot.Weapon && gear.SlotType != InventorySlot.ShodWeapon) {
                     opacy = 0.5f;
                 }
             } else {
@@ -1127,7 +1126,7 @@ public class GameGUI : MonoBehaviour {
         GUILayout.FlexibleSpace();
         GUILayout.BeginVertical();
         GUILayout.Space(space + size);
-        DrawEquipItem(0, size);
+        DrawEquipItem(InventorySlot.Weapon, size);
         GUILayout.Space(space);
         if (help != HelpOptionsEnum.None) {
             GUI.enabled = false;
@@ -1147,16 +1146,16 @@ public class GameGUI : MonoBehaviour {
         GUILayout.EndVertical();
         GUILayout.Space(space);
         GUILayout.BeginVertical();
-        DrawEquipItem(2, size);
+        DrawEquipItem(InventorySlot.Helm, size);
         GUILayout.Space(space);
-        DrawEquipItem(3, size);
+        DrawEquipItem(InventorySlot.Armor, size);
         GUILayout.Space(space);
-        DrawEquipItem(4, size);
+        DrawEquipItem(InventorySlot.Shoes, size);
         GUILayout.EndVertical();
         GUILayout.Space(space);
         GUILayout.BeginVertical();
         GUILayout.Space(space + size);
-        DrawEquipItem(1, size);
+        DrawEquipItem(InventorySlot.ShodWeapon, size);
         GUILayout.Space(space);
         Rect rect = GUILayoutUtility.GetAspectRect(1, "label", GUILayout.Width(size));
         if (touchSlot != null && touchSlot.Item != null && !Database.CanDropItem(touchSlot.Item)) {
@@ -1200,22 +1199,22 @@ public class GameGUI : MonoBehaviour {
         if (help == HelpOptionsEnum.None &&  touchSlot != null && touchSlot.Item != null) {
             needDrawToggle =  player.Inventory.IsCanPlace(player.Inventory.equip[id], touchSlot.Item);
         }
-        if (help == HelpOptionsEnum.EquipHelm  && id == 2) {
+        if (help == HelpOptionsEnum.EquipHelm  && id == InventorySlot.Helm) {
             needDrawToggle = true;
         }
-        if (help == HelpOptionsEnum.EquipArmor && id ==  3) {
+        if (help == HelpOptionsEnum.EquipArmor && id ==  InventorySlot.Armor) {
             needDrawToggle = true;
         }
-        if (help == HelpOptionsEnum.EquipBoots && id == 4) {
+        if (help == HelpOptionsEnum.EquipBoots && id == InventorySlot.Shoes) {
             needDrawToggle = true;
         }
         if (help == HelpOptionsEnum.EquipWeapon ) {
-            if (id == 0 || id == 1) {
+            if (id == InventorySlot.Weapon || id == InventorySlot.ShodWeapon) {
                 needDrawToggle = true;
             }
         }
         if (help == HelpOptionsEnum.PotionEquip) {
-            if (id == 0 && player.Inventory.equip[0].Item == null || id == 1 && player.Inventory.equip[1].Item == null) {
+            if (id == InventorySlot.Weapon && player.Inventory.equip[InventorySlot.Weapon].Item == null || id == InventorySlot.ShodWeapon && player.Inventory.equip[InventorySlot.ShodWeapon].Item == null) {
                 needDrawToggle = true;
             }
         }
@@ -1388,26 +1387,26 @@ public class GameGUI : MonoBehaviour {
     }
 
     GUIStyle FormatStyle(bool padding, bool margin, string style = null) {
-        GUIStyle opts;
+        GUIStyle baseStyle;
         if (style == null) {
-            opts = new GUIStyle();
+            baseStyle = new GUIStyle();
         } else {
-            opts = new GUIStyle(style);
+            baseStyle = new GUIStyle(style);
         }
-        return FormatStyle(padding, margin, opts);
+        return FormatStyle(padding, margin, baseStyle);
     }
 
     GUIStyle FormatStyle(bool padding, bool margin, GUIStyle style) {
         // The padding is 10% of the smaller of 30% of the width and 10% of the height.
         int offset = Mathf.RoundToInt(Mathf.Min(Screen.width * 0.3f, Screen.height * 0.1f) * 0.1f);
-        GUIStyle opts = new GUIStyle(style);
+        GUIStyle result = new GUIStyle(style);
         if (padding) {
-            opts.padding = new RectOffset(offset, offset, offset, offset);
+            result.padding = new RectOffset(offset, offset, offset, offset);
         }
         if (margin) {
-            opts.margin = new RectOffset(offset, offset, offset, offset);
+            result.margin = new RectOffset(offset, offset, offset, offset);
         }
-        return opts;
+        return result;
     }
 
     bool DrawStatRow(string text, string value, float width, float height) {
@@ -1425,11 +1424,11 @@ public class GameGUI : MonoBehaviour {
         DrawRowValue(text, value.ToString(), height);
     }
     void DrawRowValue(string text, string value, float height) {
-        GUIStyle asLeft = new GUIStyle("label");
-        asLeft.fontSize = asLeft.fontSize - 3;
+        GUIStyle smallLabel = new GUIStyle("label");
+        smallLabel.fontSize = smallLabel.fontSize - 3;
         GUILayout.BeginHorizontal();
-        GUILayout.Label(text, new GUIStyle(asLeft) { alignment = TextAnchor.MiddleLeft}, GUILayout.Width(Screen.width  * 0.25f));
-        GUILayout.Label(value, new GUIStyle(asLeft) { alignment = TextAnchor.MiddleRight }, GUILayout.Width(Screen.width * 0.1f));
+        GUILayout.Label(text, new GUIStyle(smallLabel) { alignment = TextAnchor.MiddleLeft}, GUILayout.Width(Screen.width  * 0.25f));
+        GUILayout.Label(value, new GUIStyle(smallLabel) { alignment = TextAnchor.MiddleRight }, GUILayout.Width(Screen.width * 0.1f));
         GUILayout.EndHorizontal();
     }
     void DrawPauseWindow() {
@@ -1656,19 +1655,19 @@ public class GameGUI : MonoBehaviour {
             // x sign is flipped so the side arrows still point the right way. Entries expire after
             // 2 s.
             foreach (var pos in attacherPositions.Select(o => o)) {
-                var size2 = Screen.height * 0.1f;
-                var size3 = Screen.height * 0.3f;
-                Vector3 firstA = new Vector3(pos[0], pos[1], pos[2]);
-                Vector3 pixPos = Camera.mainCamera.WorldToScreenPoint(firstA);
+                var arrowThickness = Screen.height * 0.1f;
+                var arrowLength = Screen.height * 0.3f;
+                Vector3 attackerPos = new Vector3(pos[0], pos[1], pos[2]);
+                Vector3 pixPos = Camera.mainCamera.WorldToScreenPoint(attackerPos);
                 if (pixPos.z < -1) {                    
-                    Rect offset = new Rect(Screen.width / 2 - size3 / 2, Screen.height * 0.5f, size3, size2);
-                    GUI.DrawTexture(offset, Loader.GetTexture("damage_arrow_down"), ScaleMode.StretchToFill);
+                    Rect arrowRect = new Rect(Screen.width / 2 - arrowLength / 2, Screen.height * 0.5f, arrowLength, arrowThickness);
+                    GUI.DrawTexture(arrowRect, Loader.GetTexture("damage_arrow_down"), ScaleMode.StretchToFill);
                 } else if ((pixPos.z > 0 ? 1 : -1) * pixPos.x < Screen.width * 0.3f) {
-                    Rect offset = new Rect(Screen.width * 0.25f, Screen.height * 0.4f - size3 / 2, size2, size3);
-                    GUI.DrawTexture(offset, Loader.GetTexture("damage_arrow_left"), ScaleMode.StretchToFill);
+                    Rect arrowRect = new Rect(Screen.width * 0.25f, Screen.height * 0.4f - arrowLength / 2, arrowThickness, arrowLength);
+                    GUI.DrawTexture(arrowRect, Loader.GetTexture("damage_arrow_left"), ScaleMode.StretchToFill);
                 } else if ((pixPos.z > 0 ? 1 : -1) * pixPos.x > Screen.width * 0.7f) {
-                    Rect offset = new Rect(Screen.width*0.75f - size2, Screen.height * 0.4f - size3 / 2, size2, size3);
-                    GUI.DrawTexture(offset, Loader.GetTexture("damage_arrow_right"), ScaleMode.StretchToFill);
+                    Rect arrowRect = new Rect(Screen.width*0.75f - arrowThickness, Screen.height * 0.4f - arrowLength / 2, arrowThickness, arrowLength);
+                    GUI.DrawTexture(arrowRect, Loader.GetTexture("damage_arrow_right"), ScaleMode.StretchToFill);
                 }
                 if (Time.timeSinceLevelLoad > pos[3] + 2) {
                     forRemove.Add(pos);
@@ -1692,21 +1691,21 @@ public class GameGUI : MonoBehaviour {
         float height = width * 0.05f;        
         float top = Screen.height * 0.05f;
         List<MobClass> forDelete = new List<MobClass>();
-        foreach (var mobA in mobsInfo) {
+        foreach (var entry in mobsInfo) {
             // Destroyed mobs compare equal to null under Unity's object equality and are dropped.
             // Entries with no hit for 10 s are also dropped, although they still draw this frame.
-            if (mobA.Key == null) {
-                forDelete.Add(mobA.Key);
+            if (entry.Key == null) {
+                forDelete.Add(entry.Key);
                 continue;
             }
-            if (Time.timeSinceLevelLoad > mobA.Value.PrewTime + 10) {
-                forDelete.Add(mobA.Key);
+            if (Time.timeSinceLevelLoad > entry.Value.PrewTime + 10) {
+                forDelete.Add(entry.Key);
             }
-            var midPoint = mobA.Key.collider.bounds.center;
+            var midPoint = entry.Key.collider.bounds.center;
             var deltaPoint = midPoint - GameBehaviour.inst.player.transform.position;
-            if(mobA.Key.Controller != null)
+            if(entry.Key.Controller != null)
             {
-               deltaPoint = mobA.Key.Controller.AbstarctPosition - GameBehaviour.inst.player.transform.position;
+               deltaPoint = entry.Key.Controller.AbstarctPosition - GameBehaviour.inst.player.transform.position;
             }
             // A bar shows only for mobs within 6 units that lie within 60° of the player's facing
             // direction (dot product above 0.5).
@@ -1714,8 +1713,8 @@ public class GameGUI : MonoBehaviour {
             {
                 // The bar stays fully visible for 3 s after the last hit, then fades linearly over
                 // 10 s.
-                float perc = 1 - Mathf.Clamp(Time.timeSinceLevelLoad - mobA.Value.PrewTime - 3, 0, 10) / 10;
-                float hpPerc = mobA.Key.Health / mobA.Key.MaxHealth;
+                float perc = 1 - Mathf.Clamp(Time.timeSinceLevelLoad - entry.Value.PrewTime - 3, 0, 10) / 10;
+                float hpPerc = entry.Key.Health / entry.Key.MaxHealth;
                 GUI.color = new Color(1,1,1,perc);
                 GUI.DrawTexture(new Rect(Screen.width / 2 - width / 2, bannerHeight + top, width, height), Loader.GetTexture("mobinfo_fon"));
                 GUI.BeginGroup(new Rect(Screen.width / 2 - width / 2, bannerHeight + top, width * hpPerc, height));
@@ -1724,7 +1723,7 @@ public class GameGUI : MonoBehaviour {
                 GUI.color = Color.white;
                 GUIStyle style = new GUIStyle("center");
                 style.fontSize *= 2;
-                foreach (var damage in mobA.Value.Damage.ToArray()) {
+                foreach (var damage in entry.Value.Damage.ToArray()) {
                     Vector2 pos = damage.ScreenPos;
                     float diameter = Screen.width * 0.1f;
                     // Damage numbers float up by one diameter and fade over 2 s. Pos is in touch
@@ -1734,7 +1733,7 @@ public class GameGUI : MonoBehaviour {
                     GUIPlus.GUILabel(new Rect(pos.x - diameter / 2, Screen.height - pos.y - diameter / 2 - diameter * (1 - dPerc), diameter * 2, diameter), damage.Damage.ToString("0"),style);
                     GUI.color = Color.white;
                     if (dPerc == 0) {
-                        mobA.Value.Damage.Remove(damage);
+                        entry.Value.Damage.Remove(damage);
                     }
                 }
             }

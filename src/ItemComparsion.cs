@@ -154,9 +154,9 @@ public class ItemComparsion
 		GUILayout.FlexibleSpace();
 		GUILayout.EndHorizontal();
 
-		var rect1 = GUILayoutUtility.GetLastRect();
+		var separatorRect = GUILayoutUtility.GetLastRect();
 		var separator = Loader.GetTexture("dividing_line");
-		GUI.DrawTexture(rect1, separator);
+		GUI.DrawTexture(separatorRect, separator);
 		return toClose;
 	}
 
@@ -229,19 +229,19 @@ public class ItemComparsion
 	    GUILayout.EndHorizontal();
 	}
 
-	private void DrawParameter(BonuseType p, float value,float value2, Color color)
+	private void DrawParameter(BonuseType p, float value,float difference, Color color)
 	{
 		var style = new GUIStyle("label");
 		style.normal.textColor = color;
 		var sValue = "0";
 		// Equal values stay "0"; a negative change prints its absolute value after a minus sign.
-		if (value2 < 0)
+		if (difference < 0)
 		{
-			sValue = (-value2).ToString(" - 0");
+			sValue = (-difference).ToString(" - 0");
 		}
-		if (value2 > 0)
+		if (difference > 0)
 		{
-			sValue = value2.ToString("+ 0");
+			sValue = difference.ToString("+ 0");
 		}
 		GUILayout.BeginHorizontal();
 

@@ -25,7 +25,7 @@ public abstract class LevelClass : MonoBehaviour
 	{
 		// GUI.enabled is turned on only while the dialog draws, then put back, so the dialog stays
 		// clickable under a disabled UI.
-		var tmp = GUI.enabled;
+		var wasEnabled = GUI.enabled;
 		GUI.enabled = true;
 		GUIPlus.CheckFonts();
 		var customWindow = new GUIStyle("window");
@@ -60,6 +60,6 @@ public abstract class LevelClass : MonoBehaviour
 				dm.Close = true;
 			}
 		}
-		GUI.enabled = tmp;
+		GUI.enabled = wasEnabled;
 	}
 }

@@ -39,21 +39,21 @@ public class LevelVoteFor : LevelClass
 				GUILayout.FlexibleSpace();
 				// Rects are only reserved here. The frame is drawn after EndVertical and the
 				// widgets after that, so the frame sits behind them.
-				Rect rectTitle = GUILayoutUtility.GetRect(new GUIContent(L._("vote_message")), (GUIStyle)"center.H2");
+				Rect rectTitle = GUILayoutUtility.GetRect(new GUIContent(L._("vote_message")), "center.H2");
 				GUILayout.FlexibleSpace();
 				
-				Rect rectYes = GUILayoutUtility.GetRect(new GUIContent(L._("vote_yes")), (GUIStyle)"button",GUILayout.Height(Screen.height*0.05f),GUILayout.ExpandWidth(true));
+				Rect rectYes = GUILayoutUtility.GetRect(new GUIContent(L._("vote_yes")), "button",GUILayout.Height(Screen.height*0.05f),GUILayout.ExpandWidth(true));
 				GUILayout.Space(offsetVertical);
-				Rect rectNo = GUILayoutUtility.GetRect(new GUIContent(L._("vote_no")), (GUIStyle)"button",GUILayout.Height(Screen.height*0.05f),GUILayout.ExpandWidth(true));
+				Rect rectNo = GUILayoutUtility.GetRect(new GUIContent(L._("vote_no")), "button",GUILayout.Height(Screen.height*0.05f),GUILayout.ExpandWidth(true));
 				GUILayout.Space(offsetVertical);
 			GUILayout.EndVertical();
 			
 			// GetLastRect right after EndVertical is the whole vertical group.
 			GUI.DrawTexture(GUILayoutUtility.GetLastRect(),Loader.GetTexture("message_frame_filled"),ScaleMode.StretchToFill);
 			
-			GUI.Label(rectTitle, new GUIContent(L._("vote_message")), (GUIStyle)"center.H2");
+			GUI.Label(rectTitle, new GUIContent(L._("vote_message")), "center.H2");
 			
-			if (GUI.Button(rectYes, L._("vote_yes"), (GUIStyle)"button")) {
+			if (GUI.Button(rectYes, L._("vote_yes"), "button")) {
 				Application.OpenURL(Options.GetMarketLink);
 				Debug.Log("open url: " + Options.GetMarketLink);
 				needShow = false;
@@ -63,7 +63,7 @@ public class LevelVoteFor : LevelClass
 				Options.Save();
 				SGAnalytics.NewDesignEvent("RateUs:Yes");
 			}
-			if (GUI.Button(rectNo, L._("vote_no"), (GUIStyle)"button")) {
+			if (GUI.Button(rectNo, L._("vote_no"), "button")) {
 				needShow = false;
 				Options.Instance.VoteShowed = true;
 				Options.Save();

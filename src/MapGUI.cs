@@ -247,29 +247,29 @@ public class MapGUI : MonoBehaviour
         AddButton(new Rect(buttonSize * 0.2f, buttonSize * 0.2f + offsetY, buttonSize, buttonSize));
 
         GUILayout.BeginArea(new Rect(Screen.width - buttonSize * 1.2f, buttonSize * 0.2f + offsetY, buttonSize, Screen.height-buttonSize*0.4f));
-        bool pl = GUILayout.RepeatButton(string.Empty, "mapMinus", GUILayout.Width(buttonSize), GUILayout.Height(buttonSize));
+        bool minusPressed = GUILayout.RepeatButton(string.Empty, "mapMinus", GUILayout.Width(buttonSize), GUILayout.Height(buttonSize));
         // Pressed state is read only on repaint, when RepeatButton's value is stable for the
         // frame. The first press also applies a 1.1x step on top of the continuous zoom in Update.
         if (Event.current.type == EventType.repaint)
         {
-            if (pl && !scaleMinus)
+            if (minusPressed && !scaleMinus)
             {
                 wantScale /= 1.1f;
             }
-            scaleMinus = pl;
+            scaleMinus = minusPressed;
         }
         AddButton(GUILayoutUtility.GetLastRect());
         
         GUILayout.Space(buttonSize*0.2f);
 
-        bool ms = GUILayout.RepeatButton(string.Empty, "mapPlus", GUILayout.Width(buttonSize), GUILayout.Height(buttonSize));
+        bool plusPressed = GUILayout.RepeatButton(string.Empty, "mapPlus", GUILayout.Width(buttonSize), GUILayout.Height(buttonSize));
         if (Event.current.type == EventType.repaint)
         {
-            if (ms && !scalePlus)
+            if (plusPressed && !scalePlus)
             {
                 wantScale *= 1.1f;
             }
-            scalePlus = ms;
+            scalePlus = plusPressed;
         }
         AddButton(GUILayoutUtility.GetLastRect());
 

@@ -210,10 +210,10 @@ public class ShopGUI
                 indent.wordWrap = false;
                 GUILayout.Label(bonus, indent);
                 GUILayout.FlexibleSpace();
-                string count = b.Value.ToString("0");
+                string value = b.Value.ToString("0");
                 indent = new GUIStyle("label");
                 indent.wordWrap = false;
-                GUILayout.Label(count, indent);
+                GUILayout.Label(value, indent);
                 GUILayout.Space(size * 0.2f);
                 GUILayout.EndHorizontal();
             }
