@@ -65,11 +65,11 @@ public class CharacterClass {
     public void RestartLevelProgress() {
         RaisePlayer();
         // Walks a copy of the list so items can be destroyed during the loop.
-        foreach(var i in Inventory.items.ToArray()) {
-            if (i.Item != null && i.Item is ItemSupplies) {
-                var supple = (ItemSupplies)i.Item;
-                if (supple.ItemType == SuppliesTypeEnum.Key) {
-                    Inventory.DestroyItem(supple, true);
+        foreach(var slot in Inventory.items.ToArray()) {
+            if (slot.Item != null && slot.Item is ItemSupplies) {
+                var supplies = (ItemSupplies)slot.Item;
+                if (supplies.ItemType == SuppliesTypeEnum.Key) {
+                    Inventory.DestroyItem(supplies, true);
                 }
             }
         }
@@ -149,7 +149,7 @@ public class CharacterClass {
         StatPoints += 5;
         // E.g. reaching level 2 sets about 146 exp for the next level; reaching level 10 sets
         // about 669.
-        ExpForNextLevel = 100f * Mathf.Exp((float)Level * 0.19f);
+        ExpForNextLevel = 100f * Mathf.Exp(Level * 0.19f);
         CalcAll();
         GameGUI.inst.ShowLvlUp(Level);
 		var lvlAudio = Loader.GetObject<AudioClip>("lvl_up_sound");
@@ -169,11 +169,11 @@ public class CharacterClass {
     /// adds into key (BonuseType)j.
     /// </summary>
     public void CalcAll() {
-		StatsEnum sInt = StatsEnum.Str;
+		StatsEnum weaponStat = StatsEnum.Str;
 		Inventory.CalcBonuses();
 		ItemGear weapon = Inventory.GetWeapon();
 		if (weapon != null) {
-			sInt = weapon.Stat;
+			weaponStat = weapon.Stat;
 		}
 		Bonuses = new Dictionary<BonuseType, float>();
 		// This is the inventory's own dictionary, so the stats are summed into it in place.
@@ -200,13 +200,13 @@ public class CharacterClass {
 			// With a weapon, only the weapon's stat adds damage: Str 1.5, Agi 0.5 or Int 1 per
 			// point. Unarmed, damage is 5 + 1.5 * Str, e.g. Str 5 gives 12.5.
 			if (weapon != null) {
-				if (keyValuePair.Key == BonuseType.Str && sInt == StatsEnum.Str) {
+				if (keyValuePair.Key == BonuseType.Str && weaponStat == StatsEnum.Str) {
 					Bonuses[BonuseType.Damage] += keyValuePair.Value * 1.5f;
 				}
-				if (keyValuePair.Key == BonuseType.Agi && sInt == StatsEnum.Agi) {
+				if (keyValuePair.Key == BonuseType.Agi && weaponStat == StatsEnum.Agi) {
 					Bonuses[BonuseType.Damage] += keyValuePair.Value * 0.5f;
 				}
-				if (keyValuePair.Key == BonuseType.Int && sInt == StatsEnum.Int) {
+				if (keyValuePair.Key == BonuseType.Int && weaponStat == StatsEnum.Int) {
 					Bonuses[BonuseType.Damage] += keyValuePair.Value * 1f;
 				}
 			}
@@ -223,12 +223,12 @@ public class CharacterClass {
 			}
 			if (keyValuePair.Key == BonuseType.Int) {
 				// E.g. Int 5 at level 1 gives mana 100 + 25 + 10 = 135.
-				Bonuses[BonuseType.Mana] += keyValuePair.Value * 5f + (float)(Level*10);
+				Bonuses[BonuseType.Mana] += keyValuePair.Value * 5f + Level*10;
 				Bonuses[BonuseType.RegenMana] += keyValuePair.Value * 0.5f;
 				Bonuses[BonuseType.MageDefence] += keyValuePair.Value * 0.2f;
 			}
 			if (keyValuePair.Key == BonuseType.Vit) {
-				Bonuses[BonuseType.Health] += keyValuePair.Value * 5f + (float)(Level*10);
+				Bonuses[BonuseType.Health] += keyValuePair.Value * 5f + Level*10;
 				Bonuses[BonuseType.RegenHealth] += keyValuePair.Value * 0.5f;
 			}
 			// Every source key is also copied in raw, so item bonuses to Damage, Defence and the

@@ -93,27 +93,27 @@ public class CharacterManager {
 
         if (Chars[id] != null)
             Debug.LogWarning("CreateNew Character. Delete old character");
-        var obj = new CharacterClass();
-        obj.Id = id;
-        obj.Name = name;
-        obj.Icon = iconId;
+        var character = new CharacterClass();
+        character.Id = id;
+        character.Name = name;
+        character.Icon = iconId;
         // Icons above 2 are male.
-        obj.IsMale = iconId > 2;
-        obj.Stats = new int[] { 5, 5, 5, 5 };
-        obj.Level = 1;
-        obj.StatPoints = 8;
-        obj.Inventory = Inventory.Init();
-        obj.UnusedItems = new List<InventoryItem>();
-        obj.Keys = new Dictionary<int, int>[10];
+        character.IsMale = iconId > 2;
+        character.Stats = new int[] { 5, 5, 5, 5 };
+        character.Level = 1;
+        character.StatPoints = 8;
+        character.Inventory = Inventory.Init();
+        character.UnusedItems = new List<InventoryItem>();
+        character.Keys = new Dictionary<int, int>[10];
         // Level 1 uses a fixed 150, whereas the RaiseLevel formula would give about 121.
-        obj.ExpForNextLevel = 150;
-        obj.seed = Options.Instance.seed;
+        character.ExpForNextLevel = 150;
+        character.seed = Options.Instance.seed;
 
-        obj.CalcAll();
+        character.CalcAll();
         // Health starts full; Mana is not set here.
-        obj.Health = obj.Bonuses[BonuseType.Health];
-        obj.NeedRestartLevelProgress = true;
-        Chars[id] = obj;
+        character.Health = character.Bonuses[BonuseType.Health];
+        character.NeedRestartLevelProgress = true;
+        Chars[id] = character;
         
         SavePlayer(id);
     }

@@ -86,8 +86,8 @@ public class FlyAndDie : MonoBehaviour
                 }
 
                 // A mob with neither damage effect leaves path empty.
-                GameObject blood_hit = Instantiate(Loader.GetObject(path)) as GameObject;
-                blood_hit.transform.position = rhit.point;
+                GameObject hitEffect = Instantiate(Loader.GetObject(path)) as GameObject;
+                hitEffect.transform.position = rhit.point;
             }
 
             Container cont = rhit.collider.GetComponent<Container>();

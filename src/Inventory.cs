@@ -76,22 +76,22 @@ public class Inventory
 
     public bool IsItemInHand(int id)
     {
-        if(equip[(int)InventorySlot.Weapon].Item != null && 
-            equip[(int)InventorySlot.Weapon].Item.StuffId == id)
+        if(equip[InventorySlot.Weapon].Item != null && 
+            equip[InventorySlot.Weapon].Item.StuffId == id)
             return true;
-        if(equip[(int)InventorySlot.ShodWeapon].Item != null && 
-            equip[(int)InventorySlot.ShodWeapon].Item.StuffId == id)
+        if(equip[InventorySlot.ShodWeapon].Item != null && 
+            equip[InventorySlot.ShodWeapon].Item.StuffId == id)
             return true;
         return false;
     }
 
     public ItemGear GetWeapon(){
-        if(equip[(int)InventorySlot.Weapon].Item != null && 
-            equip[(int)InventorySlot.Weapon].Item.IsWeapon)
-            return (equip[(int)InventorySlot.Weapon].Item as ItemGear);
-        if(equip[(int)InventorySlot.ShodWeapon].Item != null && 
-            equip[(int)InventorySlot.ShodWeapon].Item.IsWeapon)
-            return (equip[(int)InventorySlot.ShodWeapon].Item as ItemGear);
+        if(equip[InventorySlot.Weapon].Item != null && 
+            equip[InventorySlot.Weapon].Item.IsWeapon)
+            return (equip[InventorySlot.Weapon].Item as ItemGear);
+        if(equip[InventorySlot.ShodWeapon].Item != null && 
+            equip[InventorySlot.ShodWeapon].Item.IsWeapon)
+            return (equip[InventorySlot.ShodWeapon].Item as ItemGear);
         return null;
     }
 
@@ -157,26 +157,26 @@ public class Inventory
                     return gItem.SlotType == slot.SlotType;
 
                 //TwoSlot Item
-                if (slot.SlotType != (int)InventorySlot.Weapon &&
-                    slot.SlotType != (int)InventorySlot.ShodWeapon)
+                if (slot.SlotType != InventorySlot.Weapon &&
+                    slot.SlotType != InventorySlot.ShodWeapon)
                     return false;
-                if (slot.SlotType == (int)InventorySlot.Weapon &&
-                    equip[(int)InventorySlot.ShodWeapon].Item != null &&
-                    equip[(int)InventorySlot.ShodWeapon].Item != item &&
-                    equip[(int)InventorySlot.ShodWeapon].Item.IsWeapon)
+                if (slot.SlotType == InventorySlot.Weapon &&
+                    equip[InventorySlot.ShodWeapon].Item != null &&
+                    equip[InventorySlot.ShodWeapon].Item != item &&
+                    equip[InventorySlot.ShodWeapon].Item.IsWeapon)
                     return false;
 
-                if (slot.SlotType == (int)InventorySlot.ShodWeapon &&
-                    equip[(int)InventorySlot.Weapon].Item != null &&
-                    equip[(int)InventorySlot.Weapon].Item != item &&
-                    equip[(int)InventorySlot.Weapon].Item.IsWeapon)
+                if (slot.SlotType == InventorySlot.ShodWeapon &&
+                    equip[InventorySlot.Weapon].Item != null &&
+                    equip[InventorySlot.Weapon].Item != item &&
+                    equip[InventorySlot.Weapon].Item.IsWeapon)
                     return false;
                 return true;
             }
             else
             {
                 // Hand slots also take potions or the item with StuffId 0.
-                return (slot.SlotType == (int)InventorySlot.Weapon || slot.SlotType == (int)InventorySlot.ShodWeapon) &&
+                return (slot.SlotType == InventorySlot.Weapon || slot.SlotType == InventorySlot.ShodWeapon) &&
                          (item is ItemPotions || item.StuffId == 0);
             }
         }
@@ -245,10 +245,10 @@ public class Inventory
         if (touchSlot.Item.IsWeapon)
         {
             InventorySlot slot = null;
-            if (IsCanPlace(equip[(int)InventorySlot.Weapon], touchSlot.Item))
-                slot = equip[(int)InventorySlot.Weapon];
-            else if (IsCanPlace(equip[(int)InventorySlot.ShodWeapon], touchSlot.Item))
-                slot = equip[(int)InventorySlot.ShodWeapon];
+            if (IsCanPlace(equip[InventorySlot.Weapon], touchSlot.Item))
+                slot = equip[InventorySlot.Weapon];
+            else if (IsCanPlace(equip[InventorySlot.ShodWeapon], touchSlot.Item))
+                slot = equip[InventorySlot.ShodWeapon];
 
             if (slot != null)
             {
@@ -277,11 +277,11 @@ public class Inventory
             // Non-gear goes to the off hand unless that hand holds a weapon, in which case it goes
             // to the main slot.
             InventorySlot slot = null;
-            if(equip[(int)InventorySlot.ShodWeapon].Item == null || 
-                !equip[(int)InventorySlot.ShodWeapon].Item.IsWeapon)
-                slot = equip[(int)InventorySlot.ShodWeapon];
+            if(equip[InventorySlot.ShodWeapon].Item == null || 
+                !equip[InventorySlot.ShodWeapon].Item.IsWeapon)
+                slot = equip[InventorySlot.ShodWeapon];
             else
-                slot = equip[(int)InventorySlot.Weapon];
+                slot = equip[InventorySlot.Weapon];
 
             if (IsCanPlace(slot, touchSlot.Item))
             {
@@ -321,14 +321,14 @@ public class Inventory
         // StuffId.
         if (IsSlotInEquip(slot))
         {
-            foreach (var container in items)
+            foreach (var bagSlot in items)
             {
-                if(container.Item == null)
+                if(bagSlot.Item == null)
                     continue;
-                if(container.Item.StuffId == item.StuffId)
+                if(bagSlot.Item.StuffId == item.StuffId)
                 {
-                    slot.Item = container.Item;
-                    container.Item = null;
+                    slot.Item = bagSlot.Item;
+                    bagSlot.Item = null;
                     return;
                 }
             }

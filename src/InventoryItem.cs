@@ -19,7 +19,7 @@ public class InventoryItem
 	public bool IsWeapon { 
 		get
 		{ 
-			return this is ItemGear && ((ItemGear)this).SlotType == (int)InventorySlot.Weapon;
+			return this is ItemGear && ((ItemGear)this).SlotType == InventorySlot.Weapon;
 		}
         }
 

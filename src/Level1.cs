@@ -235,15 +235,15 @@ public class Level1 : LevelClass
         //"put on helm"
         GameGUI.inst.help = HelpOptionsEnum.EquipHelm;
         // Equip slots 2, 3 and 4 are waited on in turn for helm, armor and boots.
-        yield return StartCoroutine(WaitFor(() => CharacterManager.Current.Inventory.equip[2].Item == null));
+        yield return StartCoroutine(WaitFor(() => CharacterManager.Current.Inventory.equip[InventorySlot.Helm].Item == null));
 
         //"put on armor"
         GameGUI.inst.help = HelpOptionsEnum.EquipArmor;
-        yield return StartCoroutine(WaitFor(() => CharacterManager.Current.Inventory.equip[3].Item == null));
+        yield return StartCoroutine(WaitFor(() => CharacterManager.Current.Inventory.equip[InventorySlot.Armor].Item == null));
 
         //"put on boots"
         GameGUI.inst.help = HelpOptionsEnum.EquipBoots;
-        yield return StartCoroutine(WaitFor(() => CharacterManager.Current.Inventory.equip[4].Item == null));
+        yield return StartCoroutine(WaitFor(() => CharacterManager.Current.Inventory.equip[InventorySlot.Shoes].Item == null));
 
         //go forward
         GameGUI.inst.help = HelpOptionsEnum.none;

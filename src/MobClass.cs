@@ -213,7 +213,7 @@ public class MobClass : MonoBehaviour
                 transform.position);
 		}
 		// Experience drops even when DropQuality is None.
-		ExpOrb exp = ExpOrb.Init(Exp);
-		exp.transform.position = transform.position + Vector3.up * 0.2f;
+		ExpOrb orb = ExpOrb.Init(Exp);
+		orb.transform.position = transform.position + Vector3.up * 0.2f;
 	}
 }

@@ -217,8 +217,8 @@ public class MobController : MonoBehaviour
 		{
 			return;
 		}
-		Direction var = result.GetRandomValue();
-		Vector2 dirVector = dirs[var];
+		Direction direction = result.GetRandomValue();
+		Vector2 dirVector = dirs[direction];
 		DesiredDirection = new Vector3(dirVector.x,0,dirVector.y).normalized;
 		// Neighbour from the chosen direction: Right from (3,4) gives (4,4).
 		desiredPoint = GameBehaviour.inst.maze.Cells[CurrentPoint.X + (int)dirVector.x,CurrentPoint.Y + (int)dirVector.y];

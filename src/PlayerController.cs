@@ -122,12 +122,12 @@ public class PlayerController : MonoBehaviour {
     System.Collections.IEnumerator CantWalkThrow(Vector3 objPos) {
         
         // The fireball spawns at the wall and flies back toward the player.
-        var prefab = Instantiate(Loader.GetObject("FireBallPrefab")) as GameObject;
-        var er = new Ray(transform.position, (transform.position - objPos).normalized);
-        prefab.transform.position = objPos;
-        prefab.transform.forward = er.direction;
+        var fireball = Instantiate(Loader.GetObject("FireBallPrefab")) as GameObject;
+        var ray = new Ray(transform.position, (transform.position - objPos).normalized);
+        fireball.transform.position = objPos;
+        fireball.transform.forward = ray.direction;
 
-        FlyAndDie.Init(prefab, 100, er.direction * 3, 5, Loader.GetObject("FireHitPrefab") as GameObject, false, true);
+        FlyAndDie.Init(fireball, 100, ray.direction * 3, 5, Loader.GetObject("FireHitPrefab") as GameObject, false, true);
 
         yield return new WaitForSeconds(3);
         isCantWalkThrow = false;
@@ -188,12 +188,12 @@ public class PlayerController : MonoBehaviour {
             if (!isMoving && Input.GetAxis("Vertical") < -0.5f) MovePlayer(false);
         }
 
-		Quaternion quaternion = Quaternion.LookRotation(new Vector3(dirs[currentDirection].x, 0, dirs[currentDirection].y));
-		Quaternion quaternion2 = Quaternion.LookRotation(new Vector3(dirs[prewDirection].x, 0, dirs[prewDirection].y));
+		Quaternion targetRotation = Quaternion.LookRotation(new Vector3(dirs[currentDirection].x, 0, dirs[currentDirection].y));
+		Quaternion previousRotation = Quaternion.LookRotation(new Vector3(dirs[prewDirection].x, 0, dirs[prewDirection].y));
 
 		// Turns from the previous facing to the current one. Progress rises 2 per second, so a
 		// turn takes 0.5 seconds.
-		transform.rotation = Quaternion.Lerp(quaternion2, quaternion, rotationProgress);
+		transform.rotation = Quaternion.Lerp(previousRotation, targetRotation, rotationProgress);
 		if (rotationProgress < 1f) {
             rotationProgress = Mathf.Clamp01(rotationProgress + Time.deltaTime * 2f);
         }

@@ -45,7 +45,7 @@ public class SoundManager
 		// The sound object survives scene loads, so the single instance keeps a live AudioSource
 		// across scenes.
 		GameObject.DontDestroyOnLoad(sourceObject);
-		sourceComponent = sourceObject.AddComponent<AudioSource>() as AudioSource;
+		sourceComponent = sourceObject.AddComponent<AudioSource>();
 		
 		holder = sourceObject.GetComponent<SoundHolder>();
 		footStepList = new ListPlus<AudioClip>();

@@ -99,11 +99,11 @@ public class TouchHelper : MonoBehaviour
             OnDragEvent(pos, id);
 	}
 	
-	private int GetTouchByFinger(Touch[] array, int fingerId)
+	private int GetTouchByFinger(Touch[] touches, int fingerId)
 	{
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < touches.Length; i++)
 		{
-			if (array[i].fingerId == fingerId)
+			if (touches[i].fingerId == fingerId)
 			{
 				return i;
 			}

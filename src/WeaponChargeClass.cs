@@ -51,15 +51,15 @@ public class WeaponChargeClass
 	static float ManaCost(ItemGear weapon)
 	{
 		if (weapon == null) {
-			return (float)CharacterManager.Current.Bonuses[BonuseType.Str];
+			return CharacterManager.Current.Bonuses[BonuseType.Str];
 		}
 			
 		if (weapon.Stat == StatsEnum.Int) {
 			return weapon.ManaCost[0];
 		} else if (weapon.Stat == StatsEnum.Str)
-			return (float)CharacterManager.Current.Bonuses[BonuseType.Str];
+			return CharacterManager.Current.Bonuses[BonuseType.Str];
 		else if (weapon.Stat == StatsEnum.Agi)
-			return (float)CharacterManager.Current.Bonuses[BonuseType.Agi];
+			return CharacterManager.Current.Bonuses[BonuseType.Agi];
 		return 0;
 	}
 
@@ -89,9 +89,9 @@ public class WeaponChargeClass
 		RaycastHit hit;
 		// Only containers within 3 units of the camera ray are collected.
 		if (Physics.Raycast(ray, out hit, 3)) {
-			Container containerr = hit.collider.GetComponentInChildren<Container>();
-			if (containerr != null && !hittedContainers.Contains(containerr)) {
-				hittedContainers.Add(containerr);
+			Container container = hit.collider.GetComponentInChildren<Container>();
+			if (container != null && !hittedContainers.Contains(container)) {
+				hittedContainers.Add(container);
 			}
 		}
 	}
@@ -376,10 +376,10 @@ public class WeaponChargeClass
 		FlyAndDie.Init(go, damage, ray.direction.normalized * speed, 3, Loader.GetObject(hitEffectName) as GameObject, instantDestroy);
 	}
 
-	void SkillSplash(string effectName1, float damage)
+	void SkillSplash(string effectName, float damage)
 	{
 		GameBehaviour.inst.ShakeCamera();
-		var go = GameObject.Instantiate(Loader.GetObject(effectName1)) as GameObject;
+		var go = GameObject.Instantiate(Loader.GetObject(effectName)) as GameObject;
 		go.transform.position = Camera.main.transform.position;
 		go.transform.rotation = Camera.main.transform.rotation;
 		var mobs = new List<MobClass>();
@@ -408,12 +408,12 @@ public class WeaponChargeClass
 				// Mobs with no known damage effect still take damage but get no hit effect.
 				continue;
 			}
-			var go1 = GameObject.Instantiate(Loader.GetObject(effect)) as GameObject;
-			var zero = mob.collider.bounds.center;
+			var hitEffect = GameObject.Instantiate(Loader.GetObject(effect)) as GameObject;
+			var hitPosition = mob.collider.bounds.center;
 			if (mob.Controller != null) {
-				zero = mob.Controller.AbstarctPosition;
+				hitPosition = mob.Controller.AbstarctPosition;
 			}
-			go1.transform.position = zero;
+			hitEffect.transform.position = hitPosition;
 		}
 
 	}

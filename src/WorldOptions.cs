@@ -16,8 +16,7 @@ public class WorldOptions : MonoBehaviour
     {
         get
         {
-            var vector = new CustomVector(ItemDropLevelMin,ItemDropLevelMax);
-            return vector;
+            return new CustomVector(ItemDropLevelMin,ItemDropLevelMax);
         }
     }
 
