@@ -915,19 +915,19 @@ public class GameGUI : MonoBehaviour {
         int highlightHand = -1;
         if (help == HelpOptionsEnum.PotionUse) {
             if (player.Inventory.equip[InventorySlot.Weapon].Item != null && player.Inventory.equip[InventorySlot.Weapon].Item is ItemPotions) {
-                highlightHand = 0;
+                highlightHand = InventorySlot.Weapon;
             }
             // If both hands hold potions, hand 1 is highlighted.
             if (player.Inventory.equip[InventorySlot.ShodWeapon].Item != null && player.Inventory.equip[InventorySlot.ShodWeapon].Item is ItemPotions) {
-                highlightHand = 1;
+                highlightHand = InventorySlot.ShodWeapon;
             }
         }
         DrawEquipItem(InventorySlot.Weapon, Mathf.Min(height * 0.9f, width * 0.5f));
-        if (highlightHand == 0) {
+        if (highlightHand == InventorySlot.Weapon) {
             LightCell();
         }
         DrawEquipItem(InventorySlot.ShodWeapon, Mathf.Min(height * 0.9f, width * 0.5f));
-        if (highlightHand == 1) {
+        if (highlightHand == InventorySlot.ShodWeapon) {
             LightCell();
         }
         GUILayout.FlexibleSpace();
